@@ -104,7 +104,8 @@ namespace Example
             if (g.transform is RectTransform rect && rect.sizeDelta.x != 0) d += " width " + rect.sizeDelta.x.ToString("F1", CultureInfo.InvariantCulture);
             if (image?.sprite != null) d += " [" + image.sprite.name + "]";
             if (g.GetComponent<Button>() != null) d += " (button)";
-            return d;
+            // A container with nothing of its own to show is told by its children.
+            return d == g.name && g.transform.childCount > 0 ? null : d;
         }
     }
 

@@ -12,6 +12,7 @@ namespace Example
             Engine.AddScene("Logo", BuildLogo);
             Engine.AddScene("Title", BuildTitle);
             Engine.AddScene("Info", BuildInfo);
+            Engine.AddScene("Main", BuildMain);
         }
 
         static void BuildLogo()

@@ -1038,9 +1038,9 @@ if (Input.anyKeyDown && endingOK2 == true)
 		Vector3 campWorldPos = new Vector3(campPos.x, campHeight + terrain.GetPosition().y, campPos.z);
 		Vector3 markWorldPos = new Vector3(markPos.x, markHeight + terrain.GetPosition().y, markPos.z);
 
-		// Slots are filled by build count, so the first camp goes in slot 0. AddExp keeps
+		// The first free slot is used, so a slot freed by DestroyCamp is filled again. AddExp keeps
 		// campNumber plus buildCampNumber at 5 or fewer, which matches the 5-slot arrays.
-		int index = buildCampNumber - 1;
+		int index = System.Array.FindIndex(newCamp, c => c == null);
 		newCamp[index] = Instantiate(campPlace, campWorldPos + new Vector3(0f,0.9f,0f), player.transform.rotation);
 		// The camp stores its slot index so DestroyCamp and SelectedCamp can find its entries.
 		newCamp[index].GetComponent<CampObject>().CampNumberIn(index);
@@ -1077,7 +1077,7 @@ if (Input.anyKeyDown && endingOK2 == true)
 		{
 			camps[i].transform.Find("Canvas/Image").gameObject.SetActive(false);
 		}
-		can2 = camps[number].transform.Find("Canvas/Image").gameObject;
+		can2 = newCamp[number].transform.Find("Canvas/Image").gameObject;
 
 		// Selecting the same camp twice deselects it. -1 means no camp is selected.
 		if(backCampNumber != number)

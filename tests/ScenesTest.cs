@@ -46,7 +46,7 @@ namespace Tests
             Assert.True(Shown("English2") && !Shown("Japanese2"));
             Wait(0.7f);
             Press(0);
-            Assert.Contains("Scene 'Main' couldn't be loaded", Screen());
+            Assert.Equal("Main", Engine.SceneName);
         }
     }
 }
