@@ -180,7 +180,7 @@ namespace Example
             GameObject sword = Path(player, SwordPath);
             Obj("sm_spear", sword.transform).AddComponent<Tiny.Trail>();
             // The blade's edges, from its base to its tip.
-            var ends = new[] { ("Start", 0f, 0.3f), ("End", 0f, 2.5f), ("Start2", 0.2f, 0.3f), ("End2", 0.2f, 2.5f) }.Select(e =>
+            var ends = new[] { ("Start", 0f, 0.3f), ("End", 0f, 3.2f), ("Start2", 0.2f, 0.3f), ("End2", 0.2f, 3.2f) }.Select(e =>
             {
                 Transform t = Obj(e.Item1, sword.transform).transform;
                 t.localPosition = new Vector3(e.Item2, 0, e.Item3);
@@ -424,6 +424,10 @@ namespace Example
         static GameObject Dog(EnemyParts parts)
         {
             GameObject e = EnemyBase("Dog", parts, 0.6f);
+            // A body box for hits, as the controller's own collider is off during an attack.
+            var body = e.AddComponent<BoxCollider>();
+            body.center = new Vector3(0, 1, 0);
+            body.size = new Vector3(1.2f, 2, 1.2f);
             var dog = e.AddComponent<DogController>();
             Sounds(dog);
             foreach (string side in new[] { "R", "L" })

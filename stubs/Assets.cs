@@ -65,28 +65,45 @@ namespace Tiny
 
 namespace ThirdPersonCameraWithLockOn
 {
-    /// <summary>A lock-on camera: Joystick1Button9 locks onto the nearest active Enemy within 20 of the Player, or frees it.</summary>
+    /// <summary>A lock-on camera: it follows the Player from behind and turns with the right stick (Horizontal2);
+    /// Joystick1Button9 locks onto the nearest active Enemy within 20 of the Player, or frees it.</summary>
     public class ThirdPersonCamera : MonoBehaviour
     {
         public enum CamStates { Free, LockOn }
 
         public CamStates Camstate = CamStates.Free;
+        public Vector3 offset = new Vector3(0, 3, -8);
+        public float turnSpeed = 120f;
         GameObject target;
+        float yaw;
 
         public CamStates CamS() => Camstate;
         public GameObject LockTarget() => target;
 
+        void Start() => yaw = transform.eulerAngles.y;
+
         void Update()
         {
             if (Camstate == CamStates.LockOn && (target == null || !target.activeInHierarchy)) Free();
-            if (!Input.GetKeyDown(KeyCode.Joystick1Button9)) return;
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            if (Input.GetKeyDown(KeyCode.Joystick1Button9))
+            {
+                if (Camstate == CamStates.LockOn) Free();
+                else if (player != null) LockOn(player);
+            }
+            if (player == null) return;
+            yaw += Input.GetAxisRaw("Horizontal2") * turnSpeed * Time.deltaTime;
             if (Camstate == CamStates.LockOn)
             {
-                Free();
-                return;
+                Vector3 toTarget = target.transform.position - player.transform.position;
+                if (toTarget.x != 0 || toTarget.z != 0) yaw = Mathf.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg;
             }
-            GameObject player = GameObject.FindGameObjectWithTag("Player");
-            if (player == null) return;
+            transform.rotation = Quaternion.Euler(0, yaw, 0);
+            transform.position = player.transform.position + transform.rotation * offset;
+        }
+
+        void LockOn(GameObject player)
+        {
             target = GameObject.FindGameObjectsWithTag("Enemy")
                 .Where(e => Vector3.Distance(e.transform.position, player.transform.position) <= 20f)
                 .OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position))

@@ -1,5 +1,6 @@
 // Test helpers: a fresh start of the program (prefs in a temporary file, no input held, time at normal speed) and
 // the host's own commands for input and time.
+using System;
 using System.IO;
 using System.Linq;
 using Example;
@@ -29,9 +30,8 @@ namespace Tests
             PlayerPrefs.DeleteAll();
             Input.ResetAll();
             Application.hasQuit = false;
-            Time.timeScale = 1f;
-            Time.fixedDeltaTime = 0.02f;
-            Random.InitState(seed);
+            Engine.ResetClock();
+            UnityEngine.Random.InitState(seed);
             Title3.modeSelect = false;
             GameManager.friendHPMax = 100f;
             GameManager.staminaMax = 100f;
@@ -77,6 +77,71 @@ namespace Tests
             Axis(axis, 0);
         }
 
+        /// <summary>Puts the player the given distance in front of an enemy, facing it.</summary>
+        public static void Face(GameObject enemy, float distance)
+        {
+            Vector3 front = enemy.transform.forward;
+            front.y = 0;
+            Teleport(enemy.transform.position + front.normalized * distance);
+            Player.transform.rotation = Quaternion.LookRotation(-front);
+        }
+
+        /// <summary>One sword attack (button 0), waited out to the end of its clip.</summary>
+        public static void Strike()
+        {
+            Press(0);
+            Wait(0.8f);
+        }
+
+        public static GameObject Dog => Find("Dog(Clone)");
+
+        /// <summary>Runs frames, close to the dog, until its attack is inside the just-dodge window (EDodge … DDodge).</summary>
+        public static void UntilDogWindow()
+        {
+            Face(Dog, 1.5f);
+            for (int i = 0; i < 1200; i++)
+            {
+                AnimatorStateInfo state = Dog.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+                if ((state.IsTag("Attack1") || state.IsTag("Attack2")) && state.normalizedTime > 0.15f && state.normalizedTime < 0.45f) return;
+                Engine.Frame();
+            }
+            Assert.Fail("the dog never attacked");
+        }
+
+        public static void Dodge(string axis, float value)
+        {
+            Axis(axis, value);
+            Press(1);
+            Axis(axis, 0);
+            Engine.Frame();
+        }
+
+        public static void JustDodge()
+        {
+            UntilDogWindow();
+            Dodge("Horizontal", 1);
+            Assert.True(Player.GetComponent<PlayerAction>().JustDodgeOn());
+        }
+
+        /// <summary>Tries again (a just dodge, then hits at the enemy) until a hit shows the chance-based effect.</summary>
+        public static void UntilEffect(GameObject enemy, Func<bool> hitShowsEffect)
+        {
+            for (int i = 0; i < 6; i++)
+            {
+                JustDodge();
+                Wait(0.6f);
+                for (int j = 0; j < 3; j++)
+                {
+                    Face(enemy, 1.5f);
+                    if (hitShowsEffect()) return;
+                }
+                Wait(1f);
+            }
+            Assert.Fail("the effect never showed");
+        }
+
+        public static float Health(GameObject who) => who.GetComponent<EnemyAI.EnemyHealth>()?.ReturnHealth() ?? who.GetComponent<SimplePlayerHealth>().PHealth();
+
         public static string Text(string name) => Get<TMPro.TextMeshProUGUI>(name).text;
         public static float Food => -Manager.foodLevel.transform.localPosition.y;
 
@@ -88,7 +153,8 @@ namespace Tests
         /// <summary>The screen's text since the last call: scene, camera, UI, sounds and log.</summary>
         public static string Screen() => Host.Screen();
 
-        public static GameObject Find(string name) => Engine.Objects.FirstOrDefault(g => g.name == name);
+        /// <summary>The scene's object of that name, leaving out the prefabs kept under the inactive holder.</summary>
+        public static GameObject Find(string name) => Engine.Objects.FirstOrDefault(g => g.name == name && g.transform.root.name != "Prefabs");
         public static T Get<T>(string name) => Find(name).GetComponent<T>();
         public static bool Shown(string name) => Find(name)?.activeInHierarchy == true;
     }

@@ -137,7 +137,9 @@ namespace Tests
             Wait(0.1f);
             Click("Get");
             Wait(1.6f);
-            Find("Main Camera").transform.rotation = Quaternion.Euler(0, 180, 0);
+            Axis("Horizontal2", 1);
+            Wait(1.5f);
+            Axis("Horizontal2", 0);
             Run(10f);
             Assert.InRange(Food, 40f, 60f);
             Axis("Run", 1);

@@ -77,7 +77,9 @@ namespace Tests
         public void RunningGoesFivePerSecondAlongTheCameraWalkingCreepsAndGravityAndBoundsHold()
         {
             Play();
-            Find("Main Camera").transform.rotation = Quaternion.Euler(0, 90, 0);
+            Axis("Horizontal2", 1);
+            Wait(0.75f);
+            Axis("Horizontal2", 0);
             Vector3 start = Player.transform.position;
             Run(1f);
             Vector3 moved = Player.transform.position - start;

@@ -68,6 +68,16 @@ namespace UnityEngine
                 if (go.activeInHierarchy) Activate(go);
         }
 
+        /// <summary>The clock of a fresh program start: time 0, normal speed.</summary>
+        public static void ResetClock()
+        {
+            Time.timeAsDouble = 0;
+            Time.frameCount = 0;
+            Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.02f;
+            fixedTime = 0;
+        }
+
         /// <summary>Runs one frame of 1/60 s.</summary>
         public static void Frame()
         {

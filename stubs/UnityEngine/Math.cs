@@ -200,6 +200,8 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static float Min(float a, float b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
+        public const float Rad2Deg = (float)(180.0 / Math.PI);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     }
 
     public static class Random

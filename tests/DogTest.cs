@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Tests.Game;
+
+namespace Tests
+{
+    /// <summary>Job 27: the dog.</summary>
+    public class DogTest
+    {
+        static float Distance() => Vector3.Distance(Dog.transform.position, Player.transform.position);
+        static bool Attacking() => Dog.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).Any(c => c.clip.name.StartsWith("Attack"));
+
+        [Fact]
+        public void RoamsBeyondSeventeenChasesWithinAndClawsOnlyDuringAnAttackWithItsEffects()
+        {
+            Play();
+            Face(Dog, 25f);
+            Vector3 at = Dog.transform.position;
+            Wait(1f);
+            Assert.NotEqual(at, Dog.transform.position);
+            Assert.True(Distance() > 17f);
+
+            Face(Dog, 12f);
+            Wait(1f);
+            Assert.True(Distance() < 10f);
+
+            Screen();
+            var claws = new[] { "ClawR", "ClawL" }.Select(n => Dog.transform.Find(n).GetComponent<BoxCollider>()).ToArray();
+            var clawFrames = new List<bool>();
+            for (int i = 0; i < 300; i++)
+            {
+                Engine.Frame();
+                if (claws.Any(c => c.enabled)) clawFrames.Add(Attacking());
+            }
+            Assert.NotEmpty(clawFrames);
+            Assert.All(clawFrames, Assert.True);
+            string screen = Screen();
+            Assert.Contains("homingSound", screen);
+            Assert.Contains("mineSound", screen);
+            Assert.Contains("groundSound", screen);
+        }
+
+        [Fact]
+        public void AJustDodgeHitWithStunPowerStunsItAndBatTimeSlowsItThreeSeconds()
+        {
+            Play();
+            var icons = Get<IconSelector>("IconSelector");
+            icons.hasStun = true;
+            icons.stunDuration = 1.5f;
+            UntilEffect(Dog, () =>
+            {
+                Strike();
+                return Dog.GetComponent<Animator>().GetBool("Stun");
+            });
+            Assert.True(Dog.transform.Find("StopEffect").gameObject.activeSelf);
+            Wait(1.6f);
+            Assert.False(Dog.GetComponent<Animator>().GetBool("Stun"));
+
+            Dog.GetComponent<DogController>().InBatTime();
+            Assert.Equal(0.1f, Dog.GetComponent<Animator>().speed);
+            Assert.True(Shown("BatBody") && !Shown("NormalBody"));
+            Wait(3.1f);
+            Assert.Equal(1f, Dog.GetComponent<Animator>().speed);
+            Assert.True(Shown("NormalBody") && !Shown("BatBody"));
+        }
+    }
+}

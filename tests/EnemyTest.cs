@@ -1,0 +1,190 @@
+using System.Linq;
+using EnemyAI;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+using static Tests.Game;
+
+namespace Tests
+{
+    /// <summary>Jobs 23-26: enemy AI, enemy health, the distance switch, the boss's wander.</summary>
+    public class EnemyTest
+    {
+        static GameObject Enemy => Find("Enemy4(Clone)");
+        static GameObject Boss => Find("BigEnemy(Clone)");
+        static string Clip(GameObject e) => e.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).FirstOrDefault().clip?.name;
+        static float Distance(GameObject e) => Vector3.Distance(e.transform.position, Player.transform.position);
+
+        /// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>
+        static void Until(System.Func<bool> condition, float seconds)
+        {
+            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void EnemyChasesStrafesAttacksInReachAndGuardsOrDodgesASwingNear()
+        {
+            Play();
+            Face(Enemy, 10f);
+            float start = Distance(Enemy);
+            Until(() => Enemy.GetComponent<Animator>().GetBool("Right") || Enemy.GetComponent<Animator>().GetBool("Left"), 4f);
+            Until(() => Distance(Enemy) < 4f, 6f);
+            Assert.True(start > 9f);
+            Until(() => new[] { "Fire", "Combo", "Combo2" }.Contains(Clip(Enemy)), 4f);
+            Face(Enemy, 2.5f);
+            var seen = new System.Collections.Generic.HashSet<string>();
+            for (int i = 0; i < 10; i++)
+            {
+                Press(0);
+                for (int f = 0; f < 48; f++)
+                {
+                    Engine.Frame();
+                    seen.Add(Clip(Enemy));
+                }
+            }
+            Assert.Contains("Shield", seen);
+            Assert.True(seen.Overlaps(new[] { "Dodge", "DodgeR", "DodgeL" }));
+        }
+
+        [Fact]
+        public void AGuardedHitIsBlockedAndAHitStunsBriefly()
+        {
+            Play();
+            Face(Enemy, 3f);
+            Wait(0.2f);
+            var ai = Enemy.GetComponent<EnemyA4>();
+            GameObject trail = Find("TrailCollider");
+            float hp = Health(Enemy);
+            Screen();
+            ai.SBoxOn();
+            ai.EnemyHit2(Enemy.transform.position, trail);
+            Assert.Contains("blockSound", Screen());
+            Assert.Equal(hp, Health(Enemy));
+            Wait(0.2f);
+            ai.SBoxOff();
+            ai.EnemyHit2(Enemy.transform.position, trail);
+            ai.EnemyHit2(Enemy.transform.position, trail);
+            Assert.Equal(hp - GameManager.attackPoint, Health(Enemy), 3);
+        }
+
+        [Fact]
+        public void TSwordFreezesFiveSecondsMinesAndFlameHurt()
+        {
+            Play();
+            Face(Enemy, 6f);
+            Wait(0.2f);
+            var tsword = new GameObject("TSword") { tag = "TSword" };
+            tsword.AddComponent<SphereCollider>().isTrigger = true;
+            tsword.transform.position = Enemy.transform.position + Vector3.up;
+            Wait(0.1f);
+            Assert.False(tsword);
+            Assert.False(Enemy.GetComponent<Animator>().enabled);
+            Assert.True(Enemy.transform.Find("StopEffect").gameObject.activeSelf);
+            Wait(4.8f);
+            Assert.False(Enemy.GetComponent<Animator>().enabled);
+            Wait(0.3f);
+            Assert.True(Enemy.GetComponent<Animator>().enabled);
+            Assert.False(Enemy.transform.Find("StopEffect").gameObject.activeSelf);
+
+            Screen();
+            GameObject mine = Object.Instantiate(Dog.GetComponent<DogController>().mines, Enemy.transform.position + Vector3.up, Quaternion.identity);
+            Wait(0.1f);
+            Assert.False(mine);
+            Assert.Contains("damageSound2", Screen());
+
+            Wait(0.5f);
+            float hp = Health(Enemy);
+            var flame = new GameObject("Flame") { tag = "PFlame" };
+            Enemy.SendMessage("OnParticleCollision", flame);
+            Assert.Equal(hp - GameManager.attackPoint * 0.2f, Health(Enemy), 3);
+        }
+
+        [Fact]
+        public void BigEnemyRoamsToJunkPointsBeyondTenAndAttacksWithin()
+        {
+            Play();
+            Vector3[] junk = Engine.Objects.Where(g => g.CompareTag("JunkPoint")).Select(g => g.transform.position).ToArray();
+            Face(Boss, 14f);
+            Until(() => junk.Contains(Boss.GetComponent<NavMeshAgent>().destination), 2f);
+            Face(Boss, 5f);
+            Until(() => new[] { "Fire", "Combo", "Combo2" }.Contains(Clip(Boss)), 4f);
+        }
+
+        [Fact]
+        public void HealthIsByTypeAndLevelAndTheHudBarShrinksWithEachHitGivingExp()
+        {
+            Play();
+            Assert.Equal(40f + (1 - 10), Health(Enemy));
+            Assert.Equal((40f + (1 - 10)) * 4, Health(Boss));
+            Face(Enemy, 2f);
+            Strike();
+            RectTransform bar = (RectTransform)Enemy.transform.Find("HealthHUD(Clone)/Bar");
+            Assert.True(bar.gameObject.activeInHierarchy);
+            Assert.Equal(100f * (31f - 2f) / 31f, bar.sizeDelta.x, 3);
+            Assert.InRange(GameManager.m_exp, 0.5f, 1.5f);
+        }
+
+        [Fact]
+        public void AtZeroItDiesGivesExpThreeSecondsLaterDissolvesDropsABatteryAndIsRemoved()
+        {
+            Play();
+            GameObject boss = Boss;
+            GameManager.attackPoint = 130f;
+            Face(boss, 5.5f);
+            Strike();
+            Assert.True(boss.GetComponent<Animator>().GetBool("Death"));
+            Assert.False(boss.transform.Find("Canvas").gameObject.activeSelf);
+            float exp = GameManager.m_exp;
+            Wait(2.3f);
+            Assert.Equal(exp, GameManager.m_exp);
+            Wait(0.2f);
+            Assert.InRange(GameManager.m_exp - exp, 5f, 14f);
+            Assert.Equal("1", Text("KilledBossNumber"));
+            Wait(1.5f);
+            Material body = boss.transform.Find("Body").GetComponent<SkinnedMeshRenderer>().materials[0];
+            Assert.True(boss.transform.Find("Body2").gameObject.activeSelf);
+            Assert.InRange(body.GetFloat("_BurnAmount"), 0.3f, 0.6f);
+            Wait(1.6f);
+            Assert.True(boss);
+            Wait(0.3f);
+            Assert.False(boss);
+            Assert.Contains(Engine.Objects, g => g.name == "Battery(Clone)" && Vector3.Distance(g.transform.position, Player.transform.position) < 6f);
+        }
+
+        [Fact]
+        public void BeyondTwentyTheEnemyGoesFarAndItsAgentReturnsTwoSecondsLaterWithinTwentyItFights()
+        {
+            Play();
+            var parent = Enemy.GetComponent<EnemyParent>();
+            Face(Enemy, 10f);
+            Wait(0.1f);
+            Assert.Same(parent.animator2, Enemy.GetComponent<Animator>().runtimeAnimatorController);
+            Assert.True(Enemy.GetComponent<EnemyA4>().enabled && Enemy.GetComponent<StateController>().enabled);
+            Face(Enemy, 25f);
+            Wait(0.1f);
+            Assert.Same(parent.animator1, Enemy.GetComponent<Animator>().runtimeAnimatorController);
+            Assert.False(Enemy.GetComponent<EnemyA4>().enabled || Enemy.GetComponent<StateController>().enabled || Enemy.GetComponent<NavMeshAgent>().enabled);
+            Wait(2f);
+            Assert.True(Enemy.GetComponent<NavMeshAgent>().enabled && Enemy.GetComponent<StateController>().enabled);
+            Assert.False(Enemy.GetComponent<EnemyA4>().enabled);
+        }
+
+        [Fact]
+        public void BossWaitsTwoToFiveSecondsThenWalksToAPointWithinFiftyOfItsStart()
+        {
+            Load("Main");
+            Vector3 origin = Boss.transform.position;
+            Wait(1.9f);
+            Assert.Equal(origin, Boss.transform.position);
+            Wait(3.5f);
+            Assert.NotEqual(origin, Boss.transform.position);
+            Vector3 goal = Boss.GetComponent<NavMeshAgent>().destination;
+            Assert.InRange(Vector3.Distance(new Vector3(goal.x, 0, goal.z), origin), 0.1f, 50f);
+            Until(() => Boss.GetComponent<NavMeshAgent>().remainingDistance < 0.001f, 40f);
+            Vector3 arrived = Boss.transform.position;
+            Wait(1.4f);
+            Assert.Equal(arrived, Boss.transform.position);
+        }
+    }
+}
