@@ -78,6 +78,8 @@ namespace Example
             s.Append("[" + Engine.SceneName + "] t=" + Time.time.ToString("F1", CultureInfo.InvariantCulture) + "s camera: " + view);
             GameObject player = GameObject.FindGameObjectWithTag("Player");
             if (player != null) s.Append(" | player " + player.transform.position);
+            foreach (Camera other in Objects().Select(g => g.GetComponent<Camera>()).Where(c => c != null && c != cam && c.isActiveAndEnabled))
+                s.Append(" | " + other.name + " " + other.transform.position);
             s.AppendLine();
             var ui = Objects().Where(g => g.layer == Build.UILayer && g.activeInHierarchy).Select(Describe).Where(d => d != null).ToList();
             if (ui.Count > 0) s.AppendLine("UI: " + string.Join(", ", ui));

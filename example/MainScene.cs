@@ -230,7 +230,9 @@ namespace Example
             gm.getIconText = UI("GetIconText", main, "GET ICON");
             gm.getExpText = UI("GetExpText", main, "");
             gm.saveText = UI("SaveText", main, "SAVE");
-            Text("Progress", main, "").gameObject.AddComponent<SliderValuePass>();
+            GameObject progress = UI("Progress", main);
+            progress.AddComponent<Text>();
+            progress.AddComponent<SliderValuePass>();
 
             var stageAnim = Controller("StageText", "StageTitle", Signal("StageTitle", 3f, () => gm.PlayerPos()));
             gm.stageText = UI("StageText", null, "STAGE 1");
@@ -466,7 +468,7 @@ namespace Example
             drop.supplyDrop = root;
             drop.distanceSphere = Obj("DistanceSphere", root.transform);
             drop.supplyDropMesh = Obj("SupplyDropMesh", root.transform);
-            Animator(drop.supplyDropMesh);
+            Animator(drop.supplyDropMesh, Controller("SupplyDrop", null, Clip("Initial", 1f), Clip("Deploy", 8.33f), Clip("Falling", 1f), Clip("Land", 1f)));
             drop.supplyDropCollider = Obj("SupplyDropCollider", root.transform);
             var box = drop.supplyDropCollider.AddComponent<BoxCollider>();
             box.center = new Vector3(0, 0.75f, 0);

@@ -103,19 +103,16 @@ public class MemoryCode : MonoBehaviour
 
         for (int i = 0; i < memoryCode.Count; i++)
         {
-            // A mismatch schedules Success2 here and again in the else branch below, so a failure
-            // calls ConsoleOff(false) twice.
             if (memoryCode[i] != playerInput[i])
             {
                 success = false;
                 feedbackText.text = "ACCESS DENIED";
-                // Success and Success2 are invoked by name after a 2 second delay, so their names
-                // must not change.
-                Invoke("Success2", 2f);
                 break;
             }
         }
 
+        // Success and Success2 are invoked by name after a 2 second delay, so their names
+        // must not change.
         if (success)
         {
             feedbackText.text = "ACCESS GRANTED";
