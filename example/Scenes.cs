@@ -13,6 +13,7 @@ namespace Example
             Engine.AddScene("Title", BuildTitle);
             Engine.AddScene("Info", BuildInfo);
             Engine.AddScene("Main", BuildMain);
+            Engine.AddScene("DissolveDemo", BuildDissolveDemo);
         }
 
         static void BuildLogo()
