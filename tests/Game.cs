@@ -39,6 +39,25 @@ namespace Tests
             PlayerAction.healSwordOn = false;
         }
 
+        static readonly string[] floatKeys = { "HPMax", "HP", "Exp", "Stamina", "EHPMax", "ExpE", "AP", "EAP", "DP", "EDP" };
+
+        /// <summary>A fresh start with a saved game of level 1 (the keys GameManager.Save writes), some values changed.</summary>
+        public static void WriteSave(params (string key, float value)[] changes)
+        {
+            Fresh();
+            var save = new System.Collections.Generic.Dictionary<string, float>
+            {
+                ["HPMax"] = 100, ["Level"] = 1, ["NeedExp"] = 30, ["EHPMax"] = 40, ["LevelE"] = 1, ["NeedExpE"] = 60,
+                ["AP"] = 2, ["EAP"] = 2, ["DP"] = 0.1f, ["EDP"] = 0.1f, ["Stamina"] = 100, ["Camp"] = 2, ["StockM"] = 1,
+            };
+            foreach (var (key, value) in changes) save[key] = value;
+            foreach (var (key, value) in save)
+            {
+                if (floatKeys.Contains(key)) PlayerPrefs.SetFloat(key, value);
+                else PlayerPrefs.SetInt(key, (int)value);
+            }
+        }
+
         /// <summary>Loads Main with the tutorial already seen and waits until the player has control.</summary>
         public static void Play(bool continueGame = false)
         {

@@ -93,6 +93,23 @@ namespace Tests
             Assert.Equal("x2", Text("StockNumber"));
         }
 
+        [Fact]
+        public void HandHoldsTwentyAndStockFifty()
+        {
+            WriteSave(("HandM", 20), ("StockM", 50));
+            Play(continueGame: true);
+            Teleport(Item(15));
+            Wait(0.1f);
+            Click("Get");
+            Wait(1.6f);
+            Assert.Equal("x20", Text("MushroomNumber"));
+            Object.Instantiate(NewMushroom(), Player.transform.position, Quaternion.identity);
+            Wait(1.1f);
+            Click("Send");
+            Wait(1.6f);
+            Assert.Equal("x50", Text("StockNumber"));
+        }
+
         static GameObject NewMushroom()
         {
             var m = new GameObject("Mushroom") { tag = "Mushroom" };

@@ -70,8 +70,16 @@ namespace Tests
             Click("Stamina+");
             Assert.Equal(150f, GameManager.staminaMax);
             Assert.Equal(80f, GameManager.exp);
+            GameManager.friendHPMax = 200f;
+            GameManager.attackPoint = 50f;
+            Wait(0.7f);
+            Click("HP+");
+            Click("Attack+");
+            Assert.Equal(200f, GameManager.friendHPMax);
+            Assert.Equal(50f, GameManager.attackPoint);
+            Assert.Equal(80f, GameManager.exp);
             Click("Decide");
-            Assert.Equal(101f, PlayerPrefs.GetFloat("HPMax"));
+            Assert.Equal(200f, PlayerPrefs.GetFloat("HPMax"));
             Assert.True(Player.GetComponent<PlayerController>().enabled);
             Wait(1.4f);
             Press(2);

@@ -54,20 +54,7 @@ namespace Tests
         [Fact]
         public void TwentySuccessesAndTwentyBigEnemiesLeadToTheEndingAndAnyKeyToTitle()
         {
-            Fresh();
-            PlayerPrefs.SetFloat("HPMax", 100f);
-            PlayerPrefs.SetInt("Level", 1);
-            PlayerPrefs.SetInt("NeedExp", 30);
-            PlayerPrefs.SetFloat("EHPMax", 40f);
-            PlayerPrefs.SetInt("LevelE", 1);
-            PlayerPrefs.SetInt("NeedExpE", 60);
-            PlayerPrefs.SetFloat("AP", 200f);
-            PlayerPrefs.SetFloat("EAP", 2f);
-            PlayerPrefs.SetFloat("Stamina", 100f);
-            PlayerPrefs.SetInt("Camp", 2);
-            PlayerPrefs.SetInt("System", 19);
-            PlayerPrefs.SetInt("Big", 19);
-            PlayerPrefs.SetInt("Bat", 1);
+            WriteSave(("AP", 200), ("System", 19), ("Big", 19), ("Bat", 1));
             Play(continueGame: true);
 
             Teleport(Spawn + new Vector3(0, 0, 10));
