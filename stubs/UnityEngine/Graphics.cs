@@ -36,7 +36,6 @@ namespace UnityEngine
         public float normalizedTime { get; }
         internal AnimatorStateInfo(string state, float normalizedTime) { this.state = state; this.normalizedTime = normalizedTime; }
         public bool IsTag(string tag) => state == tag;
-        public bool IsName(string name) => state == name;
     }
 
     public struct AnimatorClipInfo
@@ -94,7 +93,6 @@ namespace UnityEngine
 
         public bool GetBool(string name) => Parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => Parameters[name] = value;
-        public float GetFloat(string name) => Parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
 
         public void SetTrigger(string name)
         {
@@ -207,7 +205,6 @@ namespace UnityEngine
 
         /// <summary>The first read gives this renderer its own copies of the shared materials.</summary>
         public Material[] materials => (Material[])(instances ??= sharedMaterials.Select(m => new Material(m)).ToArray()).Clone();
-        public Material material => materials[0];
     }
 
     public class MeshRenderer : Renderer { }

@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false, default, default);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false, default, default);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -148,8 +146,6 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -274,7 +270,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public bool CompareTag(string t) => gameObject.CompareTag(t);
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
     }
 
     public class Transform : Component, IEnumerable
@@ -288,10 +283,7 @@ namespace UnityEngine
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -335,7 +327,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
