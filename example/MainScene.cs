@@ -398,8 +398,8 @@ namespace Example
             hand.transform.localPosition = new Vector3(0.3f, 1.2f, 0.3f);
             GameObject sword = Obj("Sword", hand.transform, null, "GSword");
             var box = Trigger<BoxCollider>(sword);
-            box.center = new Vector3(0, 0, 1.5f);
-            box.size = new Vector3(0.2f, 0.2f, 3f);
+            box.center = new Vector3(0, 0, 2.25f);
+            box.size = new Vector3(0.2f, 0.2f, 4.5f);
             Obj("SwordD", hand.transform).AddComponent<Tiny.Trail>();
             return DistanceSwitch(e, "BoxOn", "BoxOff");
         }
