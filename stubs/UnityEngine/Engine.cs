@@ -189,15 +189,14 @@ namespace UnityEngine
                 if (!mb.destroyed) CallHook(mb, name, arg);
         }
 
-        internal static object Call(object target, MethodInfo m, object[] args)
+        internal static void Call(object target, MethodInfo m, object[] args)
         {
-            try { return m.Invoke(target, args); }
+            try { m.Invoke(target, args); }
             catch (TargetInvocationException e)
             {
                 Exception inner = e.InnerException ?? e;
                 MethodBase site = inner.TargetSite;
                 Debug.LogError(inner.GetType().Name + ": " + inner.Message + " (" + (site?.DeclaringType?.Name ?? m.DeclaringType?.Name) + "." + (site?.Name ?? m.Name) + ")");
-                return null;
             }
         }
 
