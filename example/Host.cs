@@ -62,12 +62,10 @@ namespace Example
         /// <summary>Clicks the active button of that name, as the event system would.</summary>
         public static void Click(string name)
         {
-            Button b = Objects().Select(g => g.GetComponent<Button>()).FirstOrDefault(x => x != null && x.name == name && x.isActiveAndEnabled);
+            Button b = Engine.Objects.Select(g => g.GetComponent<Button>()).FirstOrDefault(x => x != null && x.name == name && x.isActiveAndEnabled);
             if (b == null) Console.WriteLine("no active button " + name);
             else b.onClick.Invoke();
         }
-
-        static IEnumerable<GameObject> Objects() => Engine.Objects;
 
         /// <summary>What the screen shows now; the sounds and log lines since the last call.</summary>
         public static string Screen()
@@ -78,10 +76,10 @@ namespace Example
             s.Append("[" + Engine.SceneName + "] t=" + Time.time.ToString("F1", CultureInfo.InvariantCulture) + "s camera: " + view);
             GameObject player = GameObject.FindGameObjectWithTag("Player");
             if (player != null) s.Append(" | player " + player.transform.position);
-            foreach (Camera other in Objects().Select(g => g.GetComponent<Camera>()).Where(c => c != null && c != cam && c.isActiveAndEnabled))
+            foreach (Camera other in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c != cam && c.isActiveAndEnabled))
                 s.Append(" | " + other.name + " " + other.transform.position);
             s.AppendLine();
-            var ui = Objects().Where(g => g.layer == Build.UILayer && g.activeInHierarchy).Select(Describe).Where(d => d != null).ToList();
+            var ui = Engine.Objects.Where(g => g.layer == Build.UILayer && g.activeInHierarchy).Select(Describe).Where(d => d != null).ToList();
             if (ui.Count > 0) s.AppendLine("UI: " + string.Join(", ", ui));
             if (Engine.Sounds.Count > 0) s.AppendLine("sounds: " + string.Join(", ", Engine.Sounds));
             foreach (var group in Engine.Log.GroupBy(l => l)) s.AppendLine("log: " + group.Key + (group.Count() > 1 ? " (x" + group.Count() + ")" : ""));

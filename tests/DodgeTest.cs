@@ -99,17 +99,7 @@ namespace Tests
         public void StunPowerStunsTheEnemyHitDuringAJustDodgeForItsDuration()
         {
             Play();
-            Icons.hasStun = true;
-            Icons.stunDuration = 2f;
-            GameObject enemy = Enemy;
-            UntilEffect(enemy, () =>
-            {
-                Strike();
-                return enemy.GetComponent<Animator>().GetBool("Stun");
-            });
-            Assert.True(enemy.transform.Find("StopEffect").gameObject.activeSelf);
-            Wait(2.1f);
-            Assert.False(enemy.GetComponent<Animator>().GetBool("Stun"));
+            StunByJustDodgeHit(Enemy, 2f);
         }
     }
 }

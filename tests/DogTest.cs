@@ -46,17 +46,7 @@ namespace Tests
         public void AJustDodgeHitWithStunPowerStunsItAndBatTimeSlowsItThreeSeconds()
         {
             Play();
-            var icons = Get<IconSelector>("IconSelector");
-            icons.hasStun = true;
-            icons.stunDuration = 1.5f;
-            UntilEffect(Dog, () =>
-            {
-                Strike();
-                return Dog.GetComponent<Animator>().GetBool("Stun");
-            });
-            Assert.True(Dog.transform.Find("StopEffect").gameObject.activeSelf);
-            Wait(1.6f);
-            Assert.False(Dog.GetComponent<Animator>().GetBool("Stun"));
+            StunByJustDodgeHit(Dog, 1.5f);
 
             Dog.GetComponent<DogController>().InBatTime();
             Assert.Equal(0.1f, Dog.GetComponent<Animator>().speed);

@@ -159,6 +159,23 @@ namespace Tests
             Assert.Fail("the effect never showed");
         }
 
+        /// <summary>With stun power of these seconds, just dodges and strikes the enemy until a hit stuns it,
+        /// shown by its stop effect; the stun ends after its duration.</summary>
+        public static void StunByJustDodgeHit(GameObject enemy, float seconds)
+        {
+            var icons = Get<IconSelector>("IconSelector");
+            icons.hasStun = true;
+            icons.stunDuration = seconds;
+            UntilEffect(enemy, () =>
+            {
+                Strike();
+                return enemy.GetComponent<Animator>().GetBool("Stun");
+            });
+            Assert.True(enemy.transform.Find("StopEffect").gameObject.activeSelf);
+            Wait(seconds + 0.1f);
+            Assert.False(enemy.GetComponent<Animator>().GetBool("Stun"));
+        }
+
         public static float Health(GameObject who) => who.GetComponent<EnemyAI.EnemyHealth>()?.ReturnHealth() ?? who.GetComponent<SimplePlayerHealth>().PHealth();
 
         public static string Text(string name) => Get<TMPro.TextMeshProUGUI>(name).text;
