@@ -88,6 +88,13 @@ namespace Example
             return clip;
         }
 
+        /// <summary>A clip played by a state of another name, as a Unity state may hold a clip named otherwise.</summary>
+        public static AnimationClip State(string state, AnimationClip clip)
+        {
+            clip.state = state;
+            return clip;
+        }
+
         public static AnimationClip Signal(string name, float length, Action signal)
         {
             var clip = new AnimationClip { name = name, length = length };

@@ -75,7 +75,7 @@ namespace Example
             string view = cam == null ? "none" : cam.cullingMask == 0 ? "black" : cam.cullingMask == 1 << Build.UILayer ? "UI only" : "the world";
             s.Append("[" + Engine.SceneName + "] t=" + Time.time.ToString("F1", CultureInfo.InvariantCulture) + "s camera: " + view);
             GameObject player = GameObject.FindGameObjectWithTag("Player");
-            if (player != null) s.Append(" | player " + player.transform.position);
+            if (player != null) s.Append(" | player " + player.transform.position + " HP " + player.GetComponent<SimplePlayerHealth>().PHealth().ToString("0.#", CultureInfo.InvariantCulture));
             foreach (Camera other in Engine.Objects.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c != cam && c.isActiveAndEnabled))
                 s.Append(" | " + other.name + " " + other.transform.position);
             s.AppendLine();

@@ -387,7 +387,9 @@ namespace Example
             Clip("Fire", 1f, (0.1f, "EDodge"), (0.2f, "SwordP"), (0.3f, "BoxOn"), (0.6f, "BoxOff"), (0.6f, "DDodge"), (0.9f, "AttackDelay")),
             Clip("Combo", 1.4f, (0.1f, "EDodge"), (0.3f, "BoxOn"), (0.6f, "BoxOff"), (0.8f, box2On), (1.0f, box2Off), (1.0f, "DDodge"), (1.3f, "AttackDelay")),
             Clip("Combo2", 1.4f, (0.1f, "EDodge"), (0.3f, box2On), (0.6f, box2Off), (0.8f, "BoxOn"), (1.0f, "BoxOff"), (1.0f, "DDodge"), (1.3f, "AttackDelay")),
-            Clip("Dodge", 0.6f), Clip("DodgeR", 0.6f), Clip("DodgeL", 0.6f), Clip("Shield", 0.5f), Clip("damage_A", 0.4f));
+            Clip("Dodge", 0.6f), Clip("DodgeR", 0.6f), Clip("DodgeL", 0.6f),
+            State("Shield", Clip("Block", 0.5f, (0f, "SBoxOn"), (0.5f, "SBoxOff"))), State("damage_A", Clip("Sword_Hit_R_2", 0.4f)),
+            Clip("Stun", 0.2f, (0.2f, "DamageOff")));
 
         static GameObject Enemy4(EnemyParts parts)
         {
@@ -413,11 +415,14 @@ namespace Example
             {
                 GameObject thumb = Path(e, BigThorax + $"/Rostrokarck_Leg{leg}Front1/Rostrokarck_Leg{leg}Front2/Rostrokarck_Leg{leg}Front3/Rostrokarck_Leg{leg}FrontThumb");
                 thumb.transform.localPosition = new Vector3(leg == "Right" ? 1f : -1f, 1f, 2.5f);
-                Trigger<BoxCollider>(Obj("Cube", thumb.transform, null, "ESword"), 1.5f);
+                // A leg reaches a player anywhere within 10, where the creature starts its attacks.
+                var reach = Trigger<BoxCollider>(Obj("Cube", thumb.transform, null, "ESword"), 1.5f);
+                reach.center = new Vector3(0, 0, 3.5f);
+                reach.size = new Vector3(1.5f, 1.5f, 9f);
             }
             GameObject head = Path(e, BigThorax + "/Rostrokarck_Neck1/Rostrokarck_Neck2/Rostrokarck_Head");
             head.transform.localPosition = new Vector3(0, 2f, 2.2f);
-            head.AddComponent<BoxCollider>();
+            head.AddComponent<BoxCollider>().size = Vector3.one * 2f;
             head.AddComponent<BossHead>();
             Trigger<BoxCollider>(Obj("Cube", head.transform, null, "ESword"), 1.2f).center = new Vector3(0, 0, 0.8f);
             return DistanceSwitch(e, "BoxOn2", "BoxOff2");
@@ -435,8 +440,11 @@ namespace Example
             foreach (string side in new[] { "R", "L" })
             {
                 GameObject claw = Obj("Claw" + side, e.transform, null, "GSword");
-                claw.transform.localPosition = new Vector3(side == "R" ? 0.3f : -0.3f, 0.5f, 1.2f);
-                Trigger<BoxCollider>(claw);
+                claw.transform.localPosition = new Vector3(side == "R" ? 0.3f : -0.3f, 0.5f, 0.5f);
+                // Each claw reaches a player within 7, where the dog starts its attacks.
+                var box = Trigger<BoxCollider>(claw);
+                box.center = new Vector3(0, 0, 3.3f);
+                box.size = new Vector3(0.6f, 1f, 6.6f);
                 if (side == "R") dog.clawR = claw;
                 else dog.clawL = claw;
             }

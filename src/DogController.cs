@@ -835,6 +835,7 @@ public class DogController : MonoBehaviour
                     anim.SetBool("Stun", true);
                     StartCoroutine("Stun");
                     stopEffect.SetActive(true);
+                    Invoke("DamageDelay", 0.25f);
                     return;
                 }
 

@@ -9,14 +9,6 @@ namespace Tests
     public class CombatTest
     {
         static GameObject Enemy => Find("Enemy4(Clone)");
-        static EnemyA4 EnemyAI => Enemy.GetComponent<EnemyA4>();
-
-        /// <summary>Stops the enemy's own swings, so only the sword events a test sends land.</summary>
-        static void Hold(GameObject enemy)
-        {
-            enemy.GetComponent<Animator>().enabled = false;
-            Wait(0.1f);
-        }
 
         [Fact]
         public void AttackCostsStaminaAndTheSweptBladeHitsForAttackMinusDefenceAndGivesExp()
@@ -38,7 +30,8 @@ namespace Tests
             Play();
             GameObject boss = Find("BigEnemy(Clone)");
             float bossBefore = Health(boss);
-            Face(boss, 5.5f);
+            // Where the blade reaches its head and not its body.
+            Face(boss, 6.5f);
             Strike();
             Assert.Equal(bossBefore - GameManager.attackPoint, Health(boss), 3);
 
@@ -67,23 +60,20 @@ namespace Tests
         }
 
         [Fact]
-        public void SwordHitsTakeAttackMinusDefenceOrOneAndAHalfTimesForESword()
+        public void EnemySwingsTakeAttackMinusDefenceOrOneAndAHalfTimesForTheBigEnemysESword()
         {
             Play();
-            Face(Enemy, 2f);
-            Hold(Enemy);
-            EnemyAI.BoxOn();
-            Wait(0.05f);
+            Face(Enemy, 3f);
+            Until(() => Health(Player) < 100f, 10f);
             Assert.Equal(100f - (2f - 0.1f), Health(Player), 3);
             Assert.True(GameManager.m_expE > 0);
 
+            // The big enemy starts its attacks as far as 10 away.
             GameObject boss = Find("BigEnemy(Clone)");
-            Wait(0.2f);
-            Face(boss, 3f);
-            Hold(boss);
-            boss.GetComponent<EnemyA4>().BoxOn();
-            Wait(0.05f);
-            Assert.Equal(100f - 1.9f - (3f - 0.1f), Health(Player), 3);
+            Face(boss, 6f);
+            float before = Health(Player);
+            Until(() => Health(Player) < before, 10f);
+            Assert.Equal(before - (3f - 0.1f), Health(Player), 3);
         }
 
         [Fact]
@@ -93,17 +83,15 @@ namespace Tests
             var icons = Get<IconSelector>("IconSelector");
             icons.hasDamageReduction = true;
             icons.damageReductionPercent = 50f;
-            Face(Enemy, 2f);
-            Hold(Enemy);
+            Face(Enemy, 3f);
             var taken = new System.Collections.Generic.List<float>();
-            for (int i = 0; i < 12; i++)
+            float health = Health(Player);
+            for (int i = 0; i < 60 * 30 && taken.Count < 12; i++)
             {
-                float before = Health(Player);
-                EnemyAI.BoxOn();
-                Wait(0.05f);
-                EnemyAI.BoxOff();
-                Wait(0.25f);
-                taken.Add(before - Health(Player));
+                Engine.Frame();
+                if (Health(Player) == health) continue;
+                taken.Add(health - Health(Player));
+                health = Health(Player);
             }
             Assert.Contains(1f, taken);
             Assert.Contains(1.9f, taken.Select(t => (float)System.Math.Round(t, 3)));
@@ -118,12 +106,8 @@ namespace Tests
             Play();
             Manager.AddExp(30f);
             Player.GetComponent<SimplePlayerHealth>().TakeDamage2(Vector3.zero, Vector3.zero, 99f);
-            Face(Enemy, 2f);
-            Hold(Enemy);
-            EnemyAI.BoxOn();
-            Wait(0.05f);
-            EnemyAI.BoxOff();
-            Assert.True(Player.GetComponent<PlayerAction>().DeathTrue());
+            Face(Enemy, 3f);
+            Until(() => Player.GetComponent<PlayerAction>().DeathTrue(), 10f);
             Assert.Contains("deathVoice", Screen());
             Wait(5.9f);
             Assert.False(Shown("GameOver"));

@@ -15,23 +15,22 @@ namespace Tests
         public void ShieldButtonBlocksSwordHitsAndDodgesIgnoreThem()
         {
             Play();
-            Face(Enemy, 2f);
-            Enemy.GetComponent<Animator>().enabled = false;
+            Face(Enemy, 3f);
             Input.Hold(KeyCode.Joystick1Button4);
-            Wait(0.1f);
-            Enemy.GetComponent<EnemyA4>().BoxOn();
-            Wait(0.1f);
-            Enemy.GetComponent<EnemyA4>().BoxOff();
+            bool blocked = false;
+            Until(() => blocked |= Screen().Contains("blockSound"), 5f);
             Input.Release(KeyCode.Joystick1Button4);
-            Assert.Contains("blockSound", Screen());
             Assert.Equal(100f, Health(Player));
 
-            Face(Enemy, 2f);
-            Dodge("Horizontal", -1);
-            Enemy.GetComponent<EnemyA4>().BoxOn();
-            Wait(0.1f);
-            Enemy.GetComponent<EnemyA4>().BoxOff();
-            Assert.Equal(100f, Health(Player));
+            // A back dodge out of just-dodge reach as the blade comes out, 0.3 s into a Fire.
+            Play();
+            Face(Enemy, 3.3f);
+            Until(() => Enemy.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0) is var s && s.IsTag("Fire") && s.normalizedTime > 0.27f, 5f);
+            float health = Health(Player);
+            Dodge("Vertical", -1);
+            Assert.False(Action.JustDodgeOn());
+            Wait(0.5f);
+            Assert.Equal(health, Health(Player));
         }
 
         [Fact]

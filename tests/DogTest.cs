@@ -29,7 +29,7 @@ namespace Tests
             Screen();
             var claws = new[] { "ClawR", "ClawL" }.Select(n => Dog.transform.Find(n).GetComponent<BoxCollider>()).ToArray();
             var clawFrames = new List<bool>();
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 600; i++)
             {
                 Engine.Frame();
                 if (claws.Any(c => c.enabled)) clawFrames.Add(Attacking());
@@ -40,6 +40,16 @@ namespace Tests
             Assert.Contains("homingSound", screen);
             Assert.Contains("mineSound", screen);
             Assert.Contains("groundSound", screen);
+        }
+
+        [Fact]
+        public void ItsClawsReachThePlayerFromWhereItStartsAnAttack()
+        {
+            Play();
+            Face(Dog, 6f);
+            Until(Attacking, 5f);
+            Assert.True(Distance() > 4f);
+            Until(() => Health(Player) < 100f, 0.8f);
         }
 
         [Fact]

@@ -14,13 +14,8 @@ namespace Tests
         static GameObject Boss => Find("BigEnemy(Clone)");
         static string Clip(GameObject e) => e.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).FirstOrDefault().clip?.name;
         static float Distance(GameObject e) => Vector3.Distance(e.transform.position, Player.transform.position);
-
-        /// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>
-        static void Until(System.Func<bool> condition, float seconds)
-        {
-            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
-            Assert.True(condition());
-        }
+        static bool InState(GameObject e, string state) => e.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsTag(state);
+        static bool Attacking(GameObject e) => new[] { "Fire", "Combo", "Combo2" }.Contains(Clip(e));
 
         [Fact]
         public void EnemyChasesStrafesAttacksInReachAndGuardsOrDodgesASwingNear()
@@ -31,7 +26,7 @@ namespace Tests
             Until(() => Enemy.GetComponent<Animator>().GetBool("Right") || Enemy.GetComponent<Animator>().GetBool("Left"), 4f);
             Until(() => Distance(Enemy) < 4f, 6f);
             Assert.True(start > 9f);
-            Until(() => new[] { "Fire", "Combo", "Combo2" }.Contains(Clip(Enemy)), 4f);
+            Until(() => Attacking(Enemy), 4f);
             Face(Enemy, 2.5f);
             var seen = new System.Collections.Generic.HashSet<string>();
             for (int i = 0; i < 10; i++)
@@ -43,29 +38,45 @@ namespace Tests
                     seen.Add(Clip(Enemy));
                 }
             }
-            Assert.Contains("Shield", seen);
+            Assert.Contains("Block", seen);
             Assert.True(seen.Overlaps(new[] { "Dodge", "DodgeR", "DodgeL" }));
         }
 
         [Fact]
-        public void AGuardedHitIsBlockedAndAHitStunsBriefly()
+        public void AGuardRaisedByItsShieldStateBlocksASwing()
         {
             Play();
-            Face(Enemy, 3f);
-            Wait(0.2f);
-            var ai = Enemy.GetComponent<EnemyA4>();
-            GameObject trail = Find("TrailCollider");
-            float hp = Health(Enemy);
-            Screen();
-            ai.SBoxOn();
-            ai.EnemyHit2(Enemy.transform.position, trail);
-            Assert.Contains("blockSound", Screen());
-            Assert.Equal(hp, Health(Enemy));
-            Wait(0.2f);
-            ai.SBoxOff();
-            ai.EnemyHit2(Enemy.transform.position, trail);
-            ai.EnemyHit2(Enemy.transform.position, trail);
-            Assert.Equal(hp - GameManager.attackPoint, Health(Enemy), 3);
+            for (int swing = 0; swing < 6; swing++)
+            {
+                Face(Enemy, 3f);
+                Screen();
+                float hp = Health(Enemy);
+                Press(0);
+                // Raised before the blade comes out, 0.2 s into the swing.
+                bool guarded = false;
+                for (int f = 0; f < 48; f++)
+                {
+                    Engine.Frame();
+                    guarded |= f < 11 && InState(Enemy, "Shield");
+                }
+                if (!guarded) continue;
+                Assert.Contains("blockSound", Screen());
+                Assert.Equal(hp, Health(Enemy));
+                return;
+            }
+            Assert.Fail("the enemy never guarded");
+        }
+
+        [Fact]
+        public void HitMidAttackItAttacksAgain()
+        {
+            Play();
+            // Beyond the range where it reacts to a swing, within its own reach and the blade's.
+            Face(Enemy, 3.7f);
+            Until(() => Attacking(Enemy) && Enemy.GetComponent<EnemyA4>().FireOK(), 10f);
+            Press(0);
+            Until(() => InState(Enemy, "damage_A"), 0.8f);
+            Until(() => Attacking(Enemy), 3f);
         }
 
         [Fact]
@@ -108,7 +119,7 @@ namespace Tests
             Face(Boss, 14f);
             Until(() => junk.Contains(Boss.GetComponent<NavMeshAgent>().destination), 2f);
             Face(Boss, 5f);
-            Until(() => new[] { "Fire", "Combo", "Combo2" }.Contains(Clip(Boss)), 4f);
+            Until(() => Attacking(Boss), 4f);
         }
 
         [Fact]
@@ -168,6 +179,9 @@ namespace Tests
             Wait(2f);
             Assert.True(Enemy.GetComponent<NavMeshAgent>().enabled && Enemy.GetComponent<StateController>().enabled);
             Assert.False(Enemy.GetComponent<EnemyA4>().enabled);
+            Vector3 at = Enemy.transform.position;
+            Wait(3f);
+            Assert.Equal(at, Enemy.transform.position);
         }
 
         [Fact]

@@ -96,13 +96,23 @@ namespace Tests
             Axis(axis, 0);
         }
 
-        /// <summary>Puts the player the given distance in front of an enemy, facing it.</summary>
+        /// <summary>Puts the player the given distance in front of an enemy, facing it, with a touch of the stick
+        /// toward it, as the player keeps turning to where the stick last pointed.</summary>
         public static void Face(GameObject enemy, float distance)
         {
             Vector3 front = enemy.transform.forward;
             front.y = 0;
-            Teleport(enemy.transform.position + front.normalized * distance);
+            front.Normalize();
+            Teleport(enemy.transform.position + front * distance);
             Player.transform.rotation = Quaternion.LookRotation(-front);
+            Transform cam = Camera.main.transform;
+            Vector3 camForward = cam.forward;
+            camForward.y = 0;
+            Axis("Horizontal", Vector3.Dot(-front, cam.right));
+            Axis("Vertical", Vector3.Dot(-front, camForward.normalized));
+            Engine.Frame();
+            Axis("Horizontal", 0);
+            Axis("Vertical", 0);
         }
 
         /// <summary>One sword attack (button 0), waited out to the end of its clip.</summary>
@@ -174,6 +184,24 @@ namespace Tests
             Assert.True(enemy.transform.Find("StopEffect").gameObject.activeSelf);
             Wait(seconds + 0.1f);
             Assert.False(enemy.GetComponent<Animator>().GetBool("Stun"));
+            // Once the stun is over, hits land again (or meet a guard).
+            float health = Health(enemy);
+            bool met = false;
+            for (int i = 0; i < 4 && !met; i++)
+            {
+                Face(enemy, 1.5f);
+                Screen();
+                Strike();
+                met = Health(enemy) < health || Screen().Contains("blockSound");
+            }
+            Assert.True(met);
+        }
+
+        /// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>
+        public static void Until(Func<bool> condition, float seconds)
+        {
+            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
+            Assert.True(condition());
         }
 
         public static float Health(GameObject who) => who.GetComponent<EnemyAI.EnemyHealth>()?.ReturnHealth() ?? who.GetComponent<SimplePlayerHealth>().PHealth();

@@ -18,6 +18,8 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length = 1f;
+        /// <summary>The state that plays this clip, where it is not named after the clip.</summary>
+        public string state;
         public AnimationEvent[] events = new AnimationEvent[0];
         public void AddEvent(AnimationEvent evt) => events = events.Append(evt).OrderBy(e => e.time).ToArray();
     }
@@ -27,7 +29,7 @@ namespace UnityEngine
         public AnimationClip[] animationClips = new AnimationClip[0];
         /// <summary>The clip that plays when the animator starts, if any.</summary>
         public string defaultState;
-        internal AnimationClip Clip(string state) => state == null ? null : animationClips.FirstOrDefault(c => c.name == state);
+        internal AnimationClip Clip(string state) => state == null ? null : animationClips.FirstOrDefault(c => (c.state ?? c.name) == state);
     }
 
     public struct AnimatorStateInfo
@@ -104,7 +106,7 @@ namespace UnityEngine
         public void Play(string stateName) => TryEnter(stateName);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo(current?.name, current == null ? 0f : clipTime / current.length);
+            new AnimatorStateInfo(current?.state ?? current?.name, current == null ? 0f : clipTime / current.length);
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             current == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = current } };

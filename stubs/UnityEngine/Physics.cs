@@ -294,6 +294,9 @@ namespace UnityEngine.AI
         Vector3 target;
 
         public bool isOnNavMesh => isActiveAndEnabled;
+
+        /// <summary>A disabled agent drops its path: enabled again, it stands until given a destination.</summary>
+        void OnDisable() => hasPath = false;
         public bool pathPending => false;
         public Vector3 destination => target;
 
