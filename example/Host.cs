@@ -48,11 +48,14 @@ namespace Example
                 case "click" when w.Length == 2:
                     Click(w[1]);
                     return true;
+                case "slide" when w.Length == 3:
+                    Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
+                    return true;
                 case "quit":
                     Application.Quit();
                     return false;
                 default:
-                    Console.WriteLine("commands: press N | hold N | release N | axis NAME VALUE | wait SECONDS | click NAME | quit");
+                    Console.WriteLine("commands: press N | hold N | release N | axis NAME VALUE | wait SECONDS | click NAME | slide NAME VALUE | quit");
                     return true;
             }
         }
@@ -62,10 +65,21 @@ namespace Example
         /// <summary>Clicks the active button of that name, as the event system would.</summary>
         public static void Click(string name)
         {
-            Button b = Engine.Objects.Select(g => g.GetComponent<Button>()).FirstOrDefault(x => x != null && x.name == name && x.isActiveAndEnabled);
+            Button b = Active<Button>(name);
             if (b == null) Console.WriteLine("no active button " + name);
             else b.onClick.Invoke();
         }
+
+        /// <summary>Sets the active slider of that name, as a drag would.</summary>
+        public static void Slide(string name, float value)
+        {
+            Slider s = Active<Slider>(name);
+            if (s == null) Console.WriteLine("no active slider " + name);
+            else s.value = value;
+        }
+
+        static T Active<T>(string name) where T : Behaviour =>
+            Engine.Objects.Select(g => g.GetComponent<T>()).FirstOrDefault(x => x != null && x.name == name && x.isActiveAndEnabled);
 
         /// <summary>What the screen shows now; the sounds and log lines since the last call.</summary>
         public static string Screen()
@@ -101,6 +115,8 @@ namespace Example
             if (bar != null) d += " " + Math.Round(bar.fill * 100) + "%";
             var scroll = g.GetComponent<Scrollbar>();
             if (scroll != null) d += " size " + scroll.size.ToString("F2", CultureInfo.InvariantCulture);
+            // GameManager moves the food gauge down by the food level.
+            if (g.name == "FoodLevel") d += " level " + (-g.transform.localPosition.y).ToString("F1", CultureInfo.InvariantCulture);
             if (g.transform is RectTransform rect && rect.sizeDelta.x != 0) d += " width " + rect.sizeDelta.x.ToString("F1", CultureInfo.InvariantCulture);
             if (image?.sprite != null) d += " [" + image.sprite.name + "]";
             if (g.GetComponent<Button>() != null) d += " (button)";

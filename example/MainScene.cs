@@ -126,8 +126,11 @@ namespace Example
             Trigger<SphereCollider>(mushroom, 0.5f);
             mushroom.AddComponent<Mushroom>();
             Trigger<SphereCollider>(Obj("Credit", null, Spawn + new Vector3(0, 0, 20), "Credit"), 0.5f);
-            for (int i = 1; i <= 3; i++)
-                Trigger<SphereCollider>(Obj("Trash" + i, Obj("TrashBox" + i, null, Spawn + new Vector3(0, 0, 20 + 5 * i)).transform, null, "Trash" + i), 0.5f);
+            void Trash(int kind, float z) =>
+                Trigger<SphereCollider>(Obj("Trash" + kind, Obj("TrashBox" + kind, null, Spawn + new Vector3(0, 0, z)).transform, null, "Trash" + kind), 0.5f);
+            for (int i = 1; i <= 3; i++) Trash(i, 20 + 5 * i);
+            // Three more Trash1 boxes past the house, so the five-icon cap is reached by play.
+            foreach (float z in new[] { 55f, 60f, 65f }) Trash(1, z);
             Trigger<SphereCollider>(Obj("Gem", Obj("GemStone", null, Spawn + new Vector3(0, 0, 40)).transform, null, "Gem"), 0.5f);
             GameObject man = Obj("Man", null, Spawn + new Vector3(0, 0, 45), "Man");
             Trigger<SphereCollider>(man, 0.5f);
@@ -232,7 +235,8 @@ namespace Example
             gm.saveText = UI("SaveText", main, "SAVE");
             GameObject progress = UI("Progress", main);
             progress.AddComponent<Text>();
-            progress.AddComponent<SliderValuePass>();
+            var pass = progress.AddComponent<SliderValuePass>();
+            UI("Slider", main).AddComponent<Slider>().onValueChanged.AddListener(pass.UpdateProgress);
 
             var stageAnim = Controller("StageText", "StageTitle", Signal("StageTitle", 3f, () => gm.PlayerPos()));
             gm.stageText = UI("StageText", null, "STAGE 1");

@@ -761,7 +761,7 @@ if(!statusOn)
 			Invoke("ButtonDelay",1f);
 		}
        // Camps cannot be built while locked on. useCampItem stays set until CraftC finishes, about
-       // 2 seconds later.
+       // 2 seconds later, or until CampSet finds no camps left.
        if (Input.GetKeyDown(KeyCode.Joystick1Button6) && buttonOnce == false && useCampItem == false && !inLockOn)
        {
             buttonOnce = true;
@@ -1010,6 +1010,7 @@ if (Input.anyKeyDown && endingOK2 == true)
 		// With no camps left, no build animation starts.
 		if(campNumber == 0)
 		{
+			useCampItem = false;
 			return;
 		}
 		hammerObj.SetActive(true);
@@ -2088,7 +2089,7 @@ mainCamera.SetActive(true);
 
     public void DefensePlus()
     {
-        if (exp >= 20 && buttonOnce == false && defensePoint < 20)
+        if (exp >= 20 && buttonOnce == false && defensePoint < 5)
         {
             buttonOnce = true;
             audioSource.PlayOneShot(buttonSound);

@@ -652,8 +652,10 @@ public class PlayerAction : MonoBehaviour
             manager.DestroyCamp(campObject);
 
             // Cleared here so the camp reference does not outlive the destroyed object. It is
-            // reassigned only while OnTriggerStay keeps reporting a Camp.
+            // reassigned only while OnTriggerStay keeps reporting a Camp; a destroyed trigger sends
+            // no OnTriggerExit, so inCamp is cleared here too.
             campObject = null;
+            inCamp = false;
 
             Invoke("ButtonDelay", 0.8f);
         }

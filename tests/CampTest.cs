@@ -69,5 +69,34 @@ namespace Tests
             Wait(2.1f);
             Assert.Equal(2, Camps().Length);
         }
+
+        [Fact]
+        public void APressWithNoCampsLeftStillLetsARemovedCampBeBuiltAgain()
+        {
+            Play();
+            Build(Spawn);
+            Build(Spawn + new Vector3(10, 0, 0));
+            Wait(0.7f);
+            Press(6);
+            Assert.False(Shown("Hammer"));
+            AtCamp(Camps().First(), remove: true);
+            Assert.Equal("x1", Text("CampNumber"));
+            Build(Spawn + new Vector3(20, 0, 0));
+            Assert.Equal("x0", Text("CampNumber"));
+        }
+
+        [Fact]
+        public void DPadLeftRightAfterARemovalThrowsNothingAndSelectsNothing()
+        {
+            Play();
+            AtCamp(Build(Spawn), remove: true);
+            Wait(0.8f);
+            Screen();
+            Tap("D_PAD", -1);
+            Wait(0.1f);
+            string screen = Screen();
+            Assert.DoesNotContain("Exception", screen);
+            Assert.DoesNotContain("selectedCampSound", screen);
+        }
     }
 }

@@ -75,6 +75,7 @@ namespace Tests
             Wait(0.7f);
             Click("HP+");
             Click("Attack+");
+            Click("Defense+");
             Assert.Equal(200f, GameManager.friendHPMax);
             Assert.Equal(50f, GameManager.attackPoint);
             Assert.Equal(80f, GameManager.exp);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Example;
 using UnityEngine;
 using Xunit;
 using static Tests.Game;
@@ -112,8 +113,7 @@ namespace Tests
             float turned = Find("Fan").transform.localEulerAngles.z;
             Wait(2f);
             Assert.Equal((turned + 30f) % 360f, Find("Fan").transform.localEulerAngles.z, 1);
-            var progress = Find("Progress").GetComponent<SliderValuePass>();
-            progress.UpdateProgress(0.456f);
+            Host.Run("slide Slider 0.456");
             Assert.Equal("46%", Get<UnityEngine.UI.Text>("Progress").text);
 
             var wall = Find("Wall").GetComponent<BoxCollider>();

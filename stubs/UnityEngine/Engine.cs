@@ -406,7 +406,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", "stand-in", "PlayerPrefs.txt");
+        static string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", "stand-in", "PlayerPrefs.txt");
         static Dictionary<string, string> values;
 
         /// <summary>Where the values are kept between runs (tests point it at a temporary file).</summary>

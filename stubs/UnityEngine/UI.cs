@@ -1,4 +1,4 @@
-// A plain stand-in for Unity's UI: events, selectables, buttons, toggles, scrollbars, images, texts and the event system.
+// A plain stand-in for Unity's UI: events, selectables, buttons, toggles, sliders, scrollbars, images, texts and the event system.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -85,6 +85,26 @@ namespace UnityEngine.UI
         float current, handle;
         public float value { get => current; set => current = Mathf.Clamp01(value); }
         public float size { get => handle; set => handle = Mathf.Clamp01(value); }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : Events.UnityEvent<float> { }
+
+        float current;
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        public float value
+        {
+            get => current;
+            set
+            {
+                value = Mathf.Clamp01(value);
+                if (current == value) return;
+                current = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Image : MonoBehaviour
