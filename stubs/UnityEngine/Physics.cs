@@ -294,11 +294,11 @@ namespace UnityEngine.AI
         Vector3 target;
 
         public bool isOnNavMesh => isActiveAndEnabled;
+        public bool pathPending => false;
+        public Vector3 destination => target;
 
         /// <summary>A disabled agent drops its path: enabled again, it stands until given a destination.</summary>
         void OnDisable() => hasPath = false;
-        public bool pathPending => false;
-        public Vector3 destination => target;
 
         public float remainingDistance
         {
