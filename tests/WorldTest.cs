@@ -1,5 +1,4 @@
 using System.Linq;
-using Example;
 using UnityEngine;
 using Xunit;
 using static Tests.Game;
@@ -113,7 +112,7 @@ namespace Tests
             float turned = Find("Fan").transform.localEulerAngles.z;
             Wait(2f);
             Assert.Equal((turned + 30f) % 360f, Find("Fan").transform.localEulerAngles.z, 1);
-            Host.Run("slide Slider 0.456");
+            Example.Host.Run("slide Slider 0.456");
             Assert.Equal("46%", Get<UnityEngine.UI.Text>("Progress").text);
 
             var wall = Find("Wall").GetComponent<BoxCollider>();
