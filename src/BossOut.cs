@@ -36,6 +36,7 @@ public class BossOut : MonoBehaviour
             if (!isWaiting && !agent.pathPending && agent.remainingDistance < destinationThreshold)
             {
                 isWaiting = true;
+                anim.SetBool("Walk", false);
                 // The float overload includes both ends, so the pause lasts from 2 to 5 seconds
                 // with the defaults.
                 float waitTime = Random.Range(minWaitTime, maxWaitTime);

@@ -158,8 +158,7 @@ public class DogController : MonoBehaviour
     GameObject enemyObj;
     protected virtual void Awake()
     {
-        // Captured once at spawn; flame hits later report this position even after the dog has
-        // moved.
+        // Flame hits take this position again where they land, as the dog moves.
         bloodPos = transform.position + new Vector3(0,0.5f,0);
         // Claw colliders start off and deal contact only while animation events switch them on.
         boxR = clawR.GetComponent<BoxCollider>();
@@ -194,7 +193,7 @@ public class DogController : MonoBehaviour
         {
             damageMG = 1f;
         }
-        if (inBatTime==false)
+        if (inBatTime==true)
         {
             damageMG = 0.5f;
         }
@@ -308,8 +307,13 @@ public class DogController : MonoBehaviour
         }
         else        
         {
-            // Outside detectionRange, a new random destination is chosen every frame.
-            RandomMovement();
+            // Outside detectionRange, a new random destination is chosen every changePositionDelay seconds.
+            changePositionDelay -= Time.deltaTime;
+            if (changePositionDelay <= 0)
+            {
+                changePositionDelay = cacheChangePositionDelay;
+                RandomMovement();
+            }
         }
     }
     public void EDodge()
@@ -863,6 +867,7 @@ public class DogController : MonoBehaviour
         if (other.gameObject.tag == "PFlame"&&damageOnce==false)
         {
             damageOnce = true;
+            bloodPos = transform.position + new Vector3(0,0.5f,0);
             // Flame deals 20% of attack minus defence, e.g. 50 × 0.2 − 5 = 5. It lands at most
             // once every 0.13 seconds.
             GetComponent<EnemyHealth>().TakeDamage2(bloodPos, bloodPos, playerAP1*0.2f - enemyDP, null);

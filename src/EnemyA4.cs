@@ -429,16 +429,16 @@ public class EnemyA4 : MonoBehaviour
 
 
 
-        // Once grounded, the Rigidbody is made kinematic and the agent is switched on, so physics
-        // and NavMesh do not fight. GetComponent runs every grounded frame and assumes a Rigidbody
-        // exists.
+        // Once grounded, the Rigidbody is made kinematic and the agent is switched on (unless frozen),
+        // so physics and NavMesh do not fight. GetComponent runs every grounded frame and assumes a
+        // Rigidbody exists.
         if(chara.isGrounded){
 
             Rigidbody rigidB = GetComponent<Rigidbody>();
             rigidB.useGravity = false;
             rigidB.isKinematic = true;
 
-            navMeshAgent.enabled = true;
+            navMeshAgent.enabled = !stop;
 
 
             mov.y = 0f;
@@ -462,6 +462,10 @@ public class EnemyA4 : MonoBehaviour
                 // Uses attackM from the previous frame, because attackM is refreshed from
                 // PlayerAction further down.
                 playerAP1 = GameManager.attackPoint * attackM;
+                playerAP = GameManager.attackPoint;
+                playerAP2 = playerAP1;
+                deathAP = attackM;
+                enemyDP = GameManager.enemyDefensePoint;
         
         master =  GameObject.FindGameObjectWithTag("Player");
 
@@ -570,7 +574,8 @@ public class EnemyA4 : MonoBehaviour
     public float guardChance = 0.3f;
 
         /// <summary>
-        /// Runs for the object's lifetime at a random 2-3 s interval. Outside combat range it
+        /// Runs for the object's lifetime at a random 2-3 s interval, acting only while the enemy
+        /// lives and the game is on. Outside combat range it
         /// sidesteps dodgeDistance to the current side of the player; the side is rerolled after
         /// every wait. The Slerp inside turns only a small amount per tick because the coroutine
         /// runs rarely.
@@ -582,7 +587,7 @@ public class EnemyA4 : MonoBehaviour
         {
             
 
-            if (player != null)
+            if (player != null && !killOnce && gameBegin && !gameOver)
             {
                 // 항상 적을 바라보도록 회전
                 if (player != null)
@@ -620,13 +625,14 @@ public class EnemyA4 : MonoBehaviour
                 }
                 else
                 {
-                        // The react roll and the combo are not exclusive: a reaction may start and
-                        // AttackCombo still starts in the same tick.
+                        // A combo starts only when no action runs and attackInterval has passed since
+                        // the last one, as in FixedUpdate; a reaction started here keeps it back.
                         if (Random.value < 0.35f) // 전체 확률 중 35%만
                         {
                             TryReactToPlayer();
                         }
 
+                        if (!isBusy && Time.time - lastActionTime >= attackInterval)
                         StartCoroutine(AttackCombo());
                         anim.SetBool("Right", false);
                         anim.SetBool("Left", false);
@@ -1719,9 +1725,8 @@ UpdateAttack();
     }
 
     /// <summary>
-    /// The distance is measured to a random junk point, while the point assigned is the one in the
-    /// current loop position. With the limit at 100, the last non-null point whose random pick was
-    /// within range wins. junkP is only filled for the large creature in Start.
+    /// Each pass picks a random junk point and takes it when it is within 100, so the last such
+    /// pick wins. junkP is only filled for the large creature in Start.
     /// </summary>
     void SearchEnemy(){
 
@@ -1730,18 +1735,17 @@ UpdateAttack();
         foreach (GameObject gO in junkP)
             {
                 int autoTank = Random.Range(0,junkP.Length);
-                if (gO != null)
+                if (junkP[autoTank] != null)
                 {
                     tmpDis = Vector3.Distance(junkP[autoTank].transform.position, transform.position);
 
                 }
-                // tmpDis is a field, so when gO is null the distance left over from an earlier
-                // pick or search is compared instead.
-                if (100 > tmpDis)
+                // A destroyed pick is skipped, as tmpDis would still hold an earlier distance.
+                if (junkP[autoTank] != null && 100 > tmpDis)
                 {
                     nearDis = tmpDis;
 
-                    aimTarget2 = gO.transform;
+                    aimTarget2 = junkP[autoTank].transform;
 
                     enemyTarget2 = aimTarget2;
 
@@ -1809,7 +1813,7 @@ UpdateAttack();
 
             if(enemyCount != 0){
 
-            
+            nearDis = 0;
 
             foreach (GameObject gO in GameObject.FindGameObjectsWithTag("Enemy"))
             {
@@ -2501,9 +2505,8 @@ if (enemyTarget != null)
             anim.SetTrigger("Damage");
 
 
-            // Damage is playerAP scaled by deathAP. Both fields start at 0 and are never assigned
-            // in this class, so with defaults the hit deals 0; the guarded branch passes half of
-            // playerAP.
+            // Damage is playerAP scaled by deathAP, the player's attack multiplier, both read in
+            // Update; the guarded branch passes half of that.
             eneHealth1.TakeDamage(bloodPos, bloodPos, playerAP * deathAP, other.gameObject.GetComponent<MeshCollider>(), null);
 
             Invoke("DamageDelay", 0.2f);

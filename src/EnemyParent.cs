@@ -76,6 +76,9 @@ public class EnemyParent : MonoBehaviour
         }
         else
         { 
+            // Back within range: Delay's agent is turned on now, and a pending Delay is dropped so
+            // a later trip out does not end early.
+            if (enemyOnce) { CancelInvoke("Delay"); nav.enabled = true; }
             enemyOnce = false;
             anim.runtimeAnimatorController = animator2;
             if (this.gameObject.name != "BigEnemy(Clone)")

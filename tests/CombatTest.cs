@@ -20,7 +20,7 @@ namespace Tests
             Strike();
             Assert.Contains("swordSwingSound", Screen());
             Assert.Equal(0.9f, Get<SimpleHealthBar>("StaminaBar").fill, 3);
-            Assert.Equal(before - GameManager.attackPoint, Health(Enemy), 3);
+            Assert.Equal(before - (GameManager.attackPoint - GameManager.enemyDefensePoint), Health(Enemy), 3);
             Assert.True(GameManager.m_exp > 0);
         }
 
@@ -33,7 +33,7 @@ namespace Tests
             // Where the blade reaches its head and not its body.
             Face(boss, 6.5f);
             Strike();
-            Assert.Equal(bossBefore - GameManager.attackPoint, Health(boss), 3);
+            Assert.Equal(bossBefore - (GameManager.attackPoint - GameManager.enemyDefensePoint), Health(boss), 3);
 
             GameObject dog = Find("Dog(Clone)");
             float dogBefore = Health(dog);

@@ -83,6 +83,8 @@ namespace Tests
         {
             Play();
             Icons.hasBurn = true;
+            // Health for more hits than the chance of a burn may take.
+            Dog.GetComponent<EnemyAI.EnemyHealth>().HealthUP();
             float lost = 0f;
             UntilEffect(Dog, () =>
             {

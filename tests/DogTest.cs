@@ -18,8 +18,11 @@ namespace Tests
             Play();
             Face(Dog, 25f);
             Vector3 at = Dog.transform.position;
+            Until(() => Dog.transform.position != at, 3.5f);
+            // It keeps a goal for a while, instead of taking a new one each frame.
+            Vector3 goal = Dog.GetComponent<UnityEngine.AI.NavMeshAgent>().destination;
             Wait(1f);
-            Assert.NotEqual(at, Dog.transform.position);
+            Assert.Equal(goal, Dog.GetComponent<UnityEngine.AI.NavMeshAgent>().destination);
             Assert.True(Distance() > 17f);
 
             Face(Dog, 12f);

@@ -80,7 +80,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TSwordFreezesFiveSecondsMinesAndFlameHurt()
+        public void TSwordFreezesFiveSecondsMinesFlameAndBSwordHurt()
         {
             Play();
             Face(Enemy, 6f);
@@ -92,23 +92,36 @@ namespace Tests
             Assert.False(tsword);
             Assert.False(Enemy.GetComponent<Animator>().enabled);
             Assert.True(Enemy.transform.Find("StopEffect").gameObject.activeSelf);
+            Vector3 at = Enemy.transform.position;
             Wait(4.8f);
             Assert.False(Enemy.GetComponent<Animator>().enabled);
+            Assert.False(Enemy.GetComponent<NavMeshAgent>().enabled);
+            Assert.Equal(at, Enemy.transform.position);
             Wait(0.3f);
             Assert.True(Enemy.GetComponent<Animator>().enabled);
             Assert.False(Enemy.transform.Find("StopEffect").gameObject.activeSelf);
 
             Screen();
+            float beforeMine = Health(Enemy);
             GameObject mine = Object.Instantiate(Dog.GetComponent<DogController>().mines, Enemy.transform.position + Vector3.up, Quaternion.identity);
             Wait(0.1f);
             Assert.False(mine);
             Assert.Contains("damageSound2", Screen());
+            Assert.Equal(beforeMine - (GameManager.attackPoint - GameManager.enemyDefensePoint) * 0.5f, Health(Enemy), 3);
 
             Wait(0.5f);
             float hp = Health(Enemy);
             var flame = new GameObject("Flame") { tag = "PFlame" };
             Enemy.SendMessage("OnParticleCollision", flame);
-            Assert.Equal(hp - GameManager.attackPoint * 0.2f, Health(Enemy), 3);
+            Assert.Equal(hp - (GameManager.attackPoint * 0.2f - GameManager.enemyDefensePoint), Health(Enemy), 3);
+
+            Wait(0.2f);
+            hp = Health(Enemy);
+            var blade = new GameObject("BSword") { tag = "BSword" };
+            blade.AddComponent<SphereCollider>().isTrigger = true;
+            blade.transform.position = Enemy.transform.position + Vector3.up;
+            Wait(0.05f);
+            Assert.Equal(hp - (GameManager.attackPoint - GameManager.enemyDefensePoint), Health(Enemy), 3);
         }
 
         [Fact]
@@ -132,7 +145,7 @@ namespace Tests
             Strike();
             RectTransform bar = (RectTransform)Enemy.transform.Find("HealthHUD(Clone)/Bar");
             Assert.True(bar.gameObject.activeInHierarchy);
-            Assert.Equal(100f * (31f - 2f) / 31f, bar.sizeDelta.x, 3);
+            Assert.Equal(100f * (31f - 1.9f) / 31f, bar.sizeDelta.x, 3);
             Assert.InRange(GameManager.m_exp, 0.5f, 1.5f);
         }
 
@@ -161,6 +174,24 @@ namespace Tests
             Wait(0.3f);
             Assert.False(boss);
             Assert.Contains(Engine.Objects, g => g.name == "Battery(Clone)" && Vector3.Distance(g.transform.position, Player.transform.position) < 6f);
+        }
+
+        [Fact]
+        public void ADeadEnemyNeitherTurnsNorAttacks()
+        {
+            Play();
+            GameManager.attackPoint = 130f;
+            Face(Enemy, 2f);
+            Strike();
+            Assert.True(Enemy.GetComponent<EnemyHealth>().KillOnce());
+            Teleport(Enemy.transform.position + Enemy.transform.right * 2f);
+            Quaternion facing = Enemy.transform.rotation;
+            for (int i = 0; i < 180; i++)
+            {
+                Engine.Frame();
+                Assert.False(Attacking(Enemy));
+            }
+            Assert.Equal(facing, Enemy.transform.rotation);
         }
 
         [Fact]
@@ -199,6 +230,18 @@ namespace Tests
             Vector3 arrived = Boss.transform.position;
             Wait(1.4f);
             Assert.Equal(arrived, Boss.transform.position);
+        }
+
+        [Fact]
+        public void FarFromThePlayerTheBossStopsItsWalkWhileItWaits()
+        {
+            Play();
+            Teleport(Boss.transform.position + new Vector3(0, 0, 200));
+            var agent = Boss.GetComponent<NavMeshAgent>();
+            Until(() => agent.remainingDistance > 1f && Boss.GetComponent<Animator>().GetBool("Walk"), 10f);
+            Until(() => agent.remainingDistance < 0.001f, 40f);
+            Wait(0.2f);
+            Assert.False(Boss.GetComponent<Animator>().GetBool("Walk"));
         }
     }
 }

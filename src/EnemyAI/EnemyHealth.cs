@@ -471,6 +471,7 @@ namespace EnemyAI
         {
             if (killOnce == false)
             {
+                killOnce = true;
                 anim.SetBool("Stun", false);
                 transform.Find("Canvas").gameObject.SetActive(false);
 
@@ -553,7 +554,7 @@ namespace EnemyAI
             // エネミー
             if (this.gameObject.CompareTag("Enemy"))
             {
-                Destroy(hud);
+                Destroy(hud.gameObject);
                 hud = Instantiate(healthHUD, transform).transform;
 
                 // The enemy refills to the plain enemyHPMax, without the level offset or the type
@@ -568,7 +569,7 @@ namespace EnemyAI
             // 見方
             if (this.gameObject.CompareTag("Friend"))
             {
-                Destroy(hud);
+                Destroy(hud.gameObject);
 
                 hud = Instantiate(healthHUD, transform).transform;
 

@@ -387,6 +387,7 @@ namespace UnityEngine
         internal List<(string method, double due)> Invokes => invokes ??= new List<(string, double)>();
 
         public void Invoke(string methodName, float time) => Invokes.Add((methodName, Time.timeAsDouble + time));
+        public void CancelInvoke(string methodName) => Invokes.RemoveAll(i => i.method == methodName);
 
         public Coroutine StartCoroutine(string methodName)
         {
