@@ -351,6 +351,8 @@ public class IconSelector : MonoBehaviour
                 rightIconDisplay.sprite = null;
                 result = 0;
                 resultText.text = "";
+                hasHeal = hasBurn = hasDamageReduction = hasStun = false;
+                healValue = burnDamage = damageReductionPercent = stunDuration = 0f;
                 selectedCount = 0;
                 lastSelectedIndex = -1;
                 HideAllEffectTexts();

@@ -92,9 +92,14 @@ public class MemoryCode : MonoBehaviour
         playerInput.Add(index);
         inputIndex++;
 
-        // The check runs once the input count reaches the code length. Inputs are not reset here.
+        // The check runs once the input count reaches the code length, and the inputs start
+        // afresh, so a later press is not checked against the same five.
         if (inputIndex >= memoryCode.Count)
+        {
             CheckCode();
+            playerInput.Clear();
+            inputIndex = 0;
+        }
     }
 
     void CheckCode()

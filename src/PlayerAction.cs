@@ -342,13 +342,13 @@ public class PlayerAction : MonoBehaviour
             {
                 // Airborne only: gravity builds up in ido.y and is applied through the
                 // CharacterController each frame. At 80 units/s², the fall speed reaches 40
-                // units/s after half a second. Nothing resets ido.y on landing, so the speed
-                // carried over from the last fall is kept for the next one.
+                // units/s after half a second. Landing resets ido.y, so each fall starts from rest.
                 ido.y -= gravity * Time.deltaTime;
                 controller.Move(ido * Time.deltaTime);
             }
             else
             {
+                ido.y = 0;
                 GetComponent<Rigidbody>().isKinematic = true;
             }
         }
@@ -1249,14 +1249,15 @@ public class PlayerAction : MonoBehaviour
         if (monstLen != 0)
         {
 
+            // Each search starts afresh, so the nearest enemy found now is picked even when the
+            // one before was nearer and is gone.
+            nearDis = 0;
             foreach (GameObject monst in GameObject.FindGameObjectsWithTag("Enemy"))
             {
 
                 tmpDis = Vector3.Distance(monst.transform.position, this.transform.position);
 
 
-                // nearDis is never reset, so it only shrinks. An enemy farther than the closest
-                // distance ever seen is never picked, even after the old nearest is gone.
                 if (nearDis == 0 || nearDis > tmpDis)
                 {
                     nearDis = tmpDis;
@@ -1575,6 +1576,7 @@ public class PlayerAction : MonoBehaviour
 
             Destroy(Instantiate<GameObject>(blockEffect, other.transform.position, transform.rotation), 0.7f);
 
+            Invoke("DamageDelay", 0.2f);
         }
 
 
@@ -1587,6 +1589,8 @@ public class PlayerAction : MonoBehaviour
 
 
             anim.CrossFade("LightHit", 0.2f);
+
+            Invoke("DamageDelay", 0.2f);
 
         }
 

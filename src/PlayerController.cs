@@ -123,9 +123,9 @@ public class PlayerController : MonoBehaviour
             anim.runtimeAnimatorController = animC2;
         }
 
-        // Running needs the Run axis pressed and forward input above 0.5; sideways or backward
-        // input alone never runs.
-        if (Input.GetAxisRaw("Run") > 0 && v > 0.5f)
+        // Running needs the Run axis pressed and forward input above 0.5, and a living character;
+        // sideways or backward input alone never runs.
+        if (Input.GetAxisRaw("Run") > 0 && v > 0.5f && dieOK == false)
         {
             if (eatMush)
             {

@@ -63,6 +63,12 @@ namespace Tests
         public void EnemySwingsTakeAttackMinusDefenceOrOneAndAHalfTimesForTheBigEnemysESword()
         {
             Play();
+            // A punch first, which hurts nothing and leaves later blows to land.
+            var punch = new GameObject("Punch") { tag = "Punch" };
+            punch.AddComponent<BoxCollider>().isTrigger = true;
+            punch.transform.position = Player.transform.position + Vector3.up;
+            Wait(0.1f);
+            Object.Destroy(punch);
             Face(Enemy, 3f);
             Until(() => Health(Player) < 100f, 10f);
             Assert.Equal(100f - (2f - 0.1f), Health(Player), 3);

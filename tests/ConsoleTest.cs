@@ -57,6 +57,8 @@ namespace Tests
             Click("Code" + (code[3] - 'A'));
             Enter(code[4]);
             Assert.Equal("ACCESS GRANTED", Text("Feedback"));
+            // A press after the fifth is no second success.
+            Click("Code0");
             Wait(2.1f);
             Assert.False(Shown("ConsoleWindow"));
             Assert.Null(Find("Console"));

@@ -87,11 +87,13 @@ namespace Tests
             Press(0);
             Tap("D_PAD", 1);
             Press(0);
-            Assert.True(Icons.ResultNumber() > 0);
+            Assert.True(Icons.ResultNumber() > 0 && Icons.IsHealActive);
             Own(7);
             Assert.Equal(0f, Icons.ResultNumber());
             Assert.Null(Icons.leftIconDisplay.sprite);
             Assert.False(Shown("HealEffectText"));
+            Wait(0.1f);
+            Assert.False(Icons.IsHealActive || Manager.healArm.activeSelf);
         }
     }
 }

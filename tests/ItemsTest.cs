@@ -167,8 +167,9 @@ namespace Tests
             Wait(3.8f);
             Assert.Contains("hungerSound", Screen());
             Wait(0.2f);
-            Assert.Equal(new Vector3(camp.x, 0, camp.z), Player.transform.position);
             Assert.InRange(Food, 0f, 0.3f);
+            // Put down at the camp, it falls to the ground.
+            Until(() => Player.transform.position == new Vector3(camp.x, 0, camp.z), 0.5f);
             Assert.Equal("x0", Text("MushroomNumber"));
         }
     }
