@@ -64,9 +64,7 @@ namespace Tests
         {
             Play();
             // A punch first, which hurts nothing and leaves later blows to land.
-            var punch = new GameObject("Punch") { tag = "Punch" };
-            punch.AddComponent<BoxCollider>().isTrigger = true;
-            punch.transform.position = Player.transform.position + Vector3.up;
+            GameObject punch = TaggedTrigger("Punch", Player.transform.position + Vector3.up);
             Wait(0.1f);
             Object.Destroy(punch);
             Face(Enemy, 3f);

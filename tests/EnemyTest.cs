@@ -85,9 +85,7 @@ namespace Tests
             Play();
             Face(Enemy, 6f);
             Wait(0.2f);
-            var tsword = new GameObject("TSword") { tag = "TSword" };
-            tsword.AddComponent<SphereCollider>().isTrigger = true;
-            tsword.transform.position = Enemy.transform.position + Vector3.up;
+            GameObject tsword = TaggedTrigger("TSword", Enemy.transform.position + Vector3.up);
             Wait(0.1f);
             Assert.False(tsword);
             Assert.False(Enemy.GetComponent<Animator>().enabled);
@@ -117,9 +115,7 @@ namespace Tests
 
             Wait(0.2f);
             hp = Health(Enemy);
-            var blade = new GameObject("BSword") { tag = "BSword" };
-            blade.AddComponent<SphereCollider>().isTrigger = true;
-            blade.transform.position = Enemy.transform.position + Vector3.up;
+            TaggedTrigger("BSword", Enemy.transform.position + Vector3.up);
             Wait(0.05f);
             Assert.Equal(hp - (GameManager.attackPoint - GameManager.enemyDefensePoint), Health(Enemy), 3);
         }

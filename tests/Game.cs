@@ -197,6 +197,15 @@ namespace Tests
             Assert.True(met);
         }
 
+        /// <summary>A trigger of that tag put at a place, as a blow, blade or item the game meets there.</summary>
+        public static GameObject TaggedTrigger(string tag, Vector3 at)
+        {
+            var thing = new GameObject(tag) { tag = tag };
+            thing.AddComponent<SphereCollider>().isTrigger = true;
+            thing.transform.position = at;
+            return thing;
+        }
+
         /// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>
         public static void Until(Func<bool> condition, float seconds)
         {

@@ -110,12 +110,7 @@ namespace Tests
             Assert.Equal("x50", Text("StockNumber"));
         }
 
-        static GameObject NewMushroom()
-        {
-            var m = new GameObject("Mushroom") { tag = "Mushroom" };
-            m.AddComponent<SphereCollider>().isTrigger = true;
-            return m;
-        }
+        static GameObject NewMushroom() => TaggedTrigger("Mushroom", Vector3.zero);
 
         [Fact]
         public void CreditBoxTakesFromStockAndOpensAgainFiveSecondsAfterExit()

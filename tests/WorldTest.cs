@@ -102,9 +102,7 @@ namespace Tests
             Assert.True(Player.activeSelf && !Manager.GameStart());
             GameObject mushroom = Find("Mushroom");
             Teleport(mushroom.transform.position);
-            var other = new GameObject("Mushroom2") { tag = "Mushroom" };
-            other.AddComponent<SphereCollider>().isTrigger = true;
-            other.transform.position = mushroom.transform.position;
+            GameObject other = TaggedTrigger("Mushroom", mushroom.transform.position);
             var console = Object.Instantiate(Find("Console"), mushroom.transform.position, Quaternion.identity);
             Wait(0.1f);
             Assert.False(mushroom || other || console);
