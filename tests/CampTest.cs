@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Job 14: camps.</summary>
+    /// <summary>Camps.</summary>
     public class CampTest
     {
         static GameObject[] Camps() => Engine.Objects.Where(g => g.name == "Camp(Clone)").ToArray();

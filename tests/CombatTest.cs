@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 7, 9 and 10: attacking, stamina, damage and game over.</summary>
+    /// <summary>Attacking, stamina, damage and game over.</summary>
     public class CombatTest
     {
         static GameObject Enemy => Find("Enemy4(Clone)");

@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Job 15: the console's code game and the tower.</summary>
+    /// <summary>The console's code game and the tower.</summary>
     public class ConsoleTest
     {
         static Vector3 Battery => Spawn + new Vector3(0, 0, 5);

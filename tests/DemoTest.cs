@@ -6,7 +6,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Job 30: the dissolve demo.</summary>
+    /// <summary>The dissolve demo.</summary>
     public class DemoTest
     {
         static float[] Burn(string root) =>

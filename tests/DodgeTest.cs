@@ -4,7 +4,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 8 and 22: blocking, dodges and just dodges, and the powers that rest on them.</summary>
+    /// <summary>Blocking, dodges and just dodges, and the powers that rest on them.</summary>
     public class DodgeTest
     {
         static GameObject Enemy => Find("Enemy4(Clone)");

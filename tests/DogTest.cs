@@ -6,7 +6,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Job 27: the dog.</summary>
+    /// <summary>The dog.</summary>
     public class DogTest
     {
         static float Distance() => Vector3.Distance(Dog.transform.position, Player.transform.position);

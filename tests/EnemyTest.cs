@@ -7,7 +7,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 23-26: enemy AI, enemy health, the distance switch, the boss's wander.</summary>
+    /// <summary>Enemy AI, enemy health, the distance switch, the boss's wander.</summary>
     public class EnemyTest
     {
         static GameObject Enemy => Find("Enemy4(Clone)");

@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Job 21: icons and their derived effects.</summary>
+    /// <summary>Icons and their derived effects.</summary>
     public class IconTest
     {
         static IconSelector Icons => Get<IconSelector>("IconSelector");

@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 11-13: pickups, mushrooms, hunger.</summary>
+    /// <summary>Pickups, mushrooms, hunger.</summary>
     public class ItemsTest
     {
         static Vector3 Item(float z) => Spawn + new Vector3(0, 0, z);

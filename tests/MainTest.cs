@@ -6,7 +6,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 4-6: Main's start and tutorial, the trial limit, moving.</summary>
+    /// <summary>Main's start and tutorial, the trial limit, moving.</summary>
     public class MainTest
     {
         [Fact]

@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 16-21: experience, the status panel, save and continue, the quit prompt, controls, icons.</summary>
+    /// <summary>Experience, the status panel, save and continue, the quit prompt, controls, icons.</summary>
     public class ProgressTest
     {
         [Fact]

@@ -5,7 +5,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Jobs 28, 29 and 31: the supply drop, the ending, the small parts.</summary>
+    /// <summary>The supply drop, the ending, the small parts.</summary>
     public class WorldTest
     {
         static GameObject Drop => Find("SupplyDrop");
