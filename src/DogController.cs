@@ -443,24 +443,24 @@ public class DogController : MonoBehaviour
             // Set before the trigger so a second call cannot start another attack until
             // AttackDelay clears it 1 second later.
             attackOK = true;
-            int aa = UnityEngine.Random.Range(0, 2);
-            if (aa == 0)
+            int attackIndex = UnityEngine.Random.Range(0, 2);
+            if (attackIndex == 0)
             {
                 anim.SetTrigger("Attack1");
             }
-            if (aa == 1)
+            if (attackIndex == 1)
             {
                 anim.SetTrigger("Attack2");
             }
-            if (aa == 2)
+            if (attackIndex == 2)
             {
                 anim.SetTrigger("Attack3");
             }
-            if (aa == 3)
+            if (attackIndex == 3)
             {
                 anim.SetTrigger("Attack4");
             }
-            if (aa == 4)
+            if (attackIndex == 4)
             {
                 anim.SetTrigger("Attack5");
             }

@@ -179,7 +179,7 @@ public class EnemyA4 : MonoBehaviour
 
     Vector3 dia,dia2,dia3;
 
-    float enemyPos,enemyPos2,enemyPos3,playerAP,playerAP1,playerAP2,playerDP;
+    float enemyDistance,enemyDistance2,enemyDistance3,playerAP,playerAP1,playerAP2,playerDP;
     float diz,diz2,diz3;
 
     float deathAP;
@@ -846,14 +846,14 @@ public class EnemyA4 : MonoBehaviour
             
             diz = Vector3.SqrMagnitude(dia);
             
-            enemyPos = Mathf.Sqrt(diz);
+            enemyDistance = Mathf.Sqrt(diz);
 
             
 
             if(this.gameObject.name == "BigEnemy(Clone)"){
                 // The creature chases the player within 10 units. Farther out, or when the agent
                 // is disabled, it roams between junk points.
-                if(enemyPos <= 10f && enemyPos > 1f){
+                if(enemyDistance <= 10f && enemyDistance > 1f){
                                 // 실제 추적 코드
 
             if(navMeshAgent.isOnNavMesh){
@@ -883,7 +883,7 @@ UpdateAttack();
 
                 else if(this.gameObject.name != "BigEnemy(Clone)"){
                     
-                    if(enemyPos <= 13f && enemyPos > 1f){
+                    if(enemyDistance <= 13f && enemyDistance > 1f){
                                 // 실제 추적 코드
 
             if(navMeshAgent.isOnNavMesh){
@@ -911,7 +911,7 @@ UpdateAttack();
                 }
             }
 
-                if(this.gameObject.name == "BigEnemy(Clone)" && enemyPos <= 15f){
+                if(this.gameObject.name == "BigEnemy(Clone)" && enemyDistance <= 15f){
 
                 anim.SetBool("Walk", false);
 
@@ -939,7 +939,7 @@ UpdateAttack();
 
             // The ranges overlap: from 10 to 15 units both the idle roll and roaming run in the
             // same step.
-            if(this.gameObject.name == "BigEnemy(Clone)" && enemyPos >= 10f){
+            if(this.gameObject.name == "BigEnemy(Clone)" && enemyDistance >= 10f){
 
                                     anim.SetBool("Right", false);
                                     anim.SetBool("Left", false);
@@ -999,11 +999,11 @@ UpdateAttack();
 
                 diz3 = Vector3.SqrMagnitude(dia3);
 
-                enemyPos3 = Mathf.Sqrt(diz3);
+                enemyDistance3 = Mathf.Sqrt(diz3);
 
                 // 2.3 units is a Friend's melee distance: it stops and attacks. Between 2.3 and 10
                 // it closes in, and at 10 or more it drops the target and searches again.
-                if(enemyPos3 <= 2.3f){
+                if(enemyDistance3 <= 2.3f){
                     walkOK = false;
                     navMeshAgent.isStopped = true;
                     anim.SetBool("Walk", false);
@@ -1013,19 +1013,19 @@ UpdateAttack();
 
             if(player != actor && enemyTarget != null && navMeshAgent.isOnNavMesh){
 
-                if(enemyPos3 <= 2.3f){
+                if(enemyDistance3 <= 2.3f){
                     walkOK = false;
                     navMeshAgent.isStopped = true;
                     anim.SetBool("Walk", false);
                     UpdateAttack();
                 }
 
-                if(enemyPos3 < 10f && enemyPos3 > 2.3f){
+                if(enemyDistance3 < 10f && enemyDistance3 > 2.3f){
                     anim.SetBool("Walk", true);
                     navMeshAgent.SetDestination(enemyTarget.position);
                     UpdateAttack();
                 }
-                else if(enemyPos3 >= 10f){
+                else if(enemyDistance3 >= 10f){
                     player = null;
                     aimTarget = null;
                     enemyTarget = null;
@@ -1036,7 +1036,7 @@ UpdateAttack();
                     SearchEnemy3();
                 }
 
-                if(enemyPos3 <= 2.3f){
+                if(enemyDistance3 <= 2.3f){
                     walkOK = false;
                     navMeshAgent.isStopped = true;
                     anim.SetBool("Walk", false);
@@ -1049,11 +1049,11 @@ UpdateAttack();
 
                     diz2 = Vector3.SqrMagnitude(dia2);
 
-                    enemyPos2 = Mathf.Sqrt(diz2);
+                    enemyDistance2 = Mathf.Sqrt(diz2);
 
                     // An ally closer than 7 units to the player drops its enemy and goes back to
                     // guarding the player.
-                    if(enemyPos2 < 7f){
+                    if(enemyDistance2 < 7f){
                         player = null;
                         aimTarget = null;
                         enemyTarget = null;
@@ -1071,16 +1071,16 @@ UpdateAttack();
 
                 diz2 = Vector3.SqrMagnitude(dia2);
 
-                enemyPos2 = Mathf.Sqrt(diz2);
+                enemyDistance2 = Mathf.Sqrt(diz2);
 
                 // A Friend following the player holds position within 4 units and only moves once
                 // it is more than 15 away. Between those it keeps its previous state.
-                if(enemyPos2 <= 4f){
+                if(enemyDistance2 <= 4f){
                     walkOK = false;
                     anim.SetBool("Walk", false);
                     navMeshAgent.isStopped = true;
                 }
-                else if(enemyPos2 > 15f){
+                else if(enemyDistance2 > 15f){
                     walkOK = true;
                     anim.SetBool("Walk", true);
                     navMeshAgent.SetDestination(actor.transform.position);
@@ -1092,12 +1092,12 @@ UpdateAttack();
 
                     diz3 = Vector3.SqrMagnitude(dia3);
 
-                    enemyPos3 = Mathf.Sqrt(diz3);
+                    enemyDistance3 = Mathf.Sqrt(diz3);
 
                     // Any enemy closer than the player (but beyond melee distance) takes over as
                     // target. Later enemies in the loop overwrite earlier ones, so the last match
                     // wins, not the nearest.
-                    if(enemyPos3 < enemyPos2 && enemyPos3 > 2.3f){
+                    if(enemyDistance3 < enemyDistance2 && enemyDistance3 > 2.3f){
                         player = gO;
                         aimTarget = player.transform;
                         enemyTarget = aimTarget;
@@ -1373,14 +1373,14 @@ UpdateAttack();
     /// <summary>
     /// Only Friends record the wall flag; enemies ignore it.
     /// </summary>
-    public void WallStop1(bool tru){
+    public void WallStop1(bool touching){
 
         if(this.gameObject.tag == "Friend")
-        wallCol1 = tru;
+        wallCol1 = touching;
 
     }
 
-    public void WallStop2(bool tru2){
+    public void WallStop2(bool touching){
 
 
 
@@ -1840,10 +1840,10 @@ UpdateAttack();
 
                     enemyTarget = aimTarget;
 
-                    // enemyPos2 is the friend's last measured distance to the player. If the
+                    // enemyDistance2 is the friend's last measured distance to the player. If the
                     // candidate enemy is farther than the player, the friend falls back to
                     // following the player.
-                    if(enemyPos2 < tmpDis){
+                    if(enemyDistance2 < tmpDis){
 
                     player = actor;
                         if(player != null){
@@ -2040,7 +2040,7 @@ UpdateAttack();
             
             diz3 = Vector3.SqrMagnitude(dia3);
             
-            enemyPos3 = Mathf.Sqrt(diz3);
+            enemyDistance3 = Mathf.Sqrt(diz3);
         }
 
 
@@ -2065,7 +2065,7 @@ if (enemyTarget != null)
     if (angle < 40f)
     {
         
-            if (enemyPos3 < maxShoothingDistance)
+            if (enemyDistance3 < maxShoothingDistance)
             {
                 // rand is 0-49: below 40 attack (80%), 40-44 guard (10%), 45-49 dodge (10%, and
                 // only within 2 units). The large creature returns before guard and dodge, so it
@@ -2128,7 +2128,7 @@ if (enemyTarget != null)
                     shieldOK = true;
                 }
 
-                if (rand >= 45 && rand < 50 && dodgeOK == false && enemyPos3 < 2f && !dodgeROK && !shieldOK && !fireOK && !dodgeLOK && !dodgeOK && !foward)
+                if (rand >= 45 && rand < 50 && dodgeOK == false && enemyDistance3 < 2f && !dodgeROK && !shieldOK && !fireOK && !dodgeLOK && !dodgeOK && !foward)
                 {
                     // 회피
                     dodgeOK = true;

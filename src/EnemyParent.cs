@@ -10,7 +10,7 @@ public class EnemyParent : MonoBehaviour
 {
     private Vector3 dia;
     private float diz;
-    private float enemyPos;
+    private float enemyDistance;
     private GameObject player;
     private StateController stateE;
     private BossOut bossO;
@@ -43,17 +43,17 @@ public class EnemyParent : MonoBehaviour
         if (player != null)
         {
             Vector3 playerPos = player.transform.position;
-            Vector3 enemyPo = transform.position;
+            Vector3 enemyPosition = transform.position;
             // Heights are zeroed so only horizontal distance counts; an enemy directly below the
             // player at 30 units reads as 0.
             playerPos.y = 0;
-            enemyPo.y = 0;
-            enemyPos = Vector3.Distance(playerPos, enemyPo);
+            enemyPosition.y = 0;
+            enemyDistance = Vector3.Distance(playerPos, enemyPosition);
 
         }
-        // If no Player is found this frame, enemyPos keeps its last value, so the enemy stays in
+        // If no Player is found this frame, enemyDistance keeps its last value, so the enemy stays in
         // whichever state it was in.
-        if (enemyPos > 20)
+        if (enemyDistance > 20)
         {
             // enemyOnce makes the far branch run once per trip out of range, so Delay is scheduled
             // only once.

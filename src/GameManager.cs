@@ -232,7 +232,7 @@ public class GameManager : MonoBehaviour {
 
 	AudioSource playerVoice;
 
-	GameObject can2;
+	GameObject selectedCampImage;
 
 	public GameObject iconSelector;
 
@@ -772,9 +772,9 @@ if(!statusOn)
 		
 
        // This keeps the selected camp's marker image facing the same way as the player.
-       if (can2 != null && can2.activeSelf)
+       if (selectedCampImage != null && selectedCampImage.activeSelf)
        {
-       can2.transform.rotation = player.transform.rotation;
+       selectedCampImage.transform.rotation = player.transform.rotation;
        }  
 
 		// The icon bonus is added on top of the base attack every frame. Only the base attackPoint
@@ -1078,20 +1078,20 @@ if (Input.anyKeyDown && endingOK2 == true)
 		{
 			camps[i].transform.Find("Canvas/Image").gameObject.SetActive(false);
 		}
-		can2 = newCamp[number].transform.Find("Canvas/Image").gameObject;
+		selectedCampImage = newCamp[number].transform.Find("Canvas/Image").gameObject;
 
 		// Selecting the same camp twice deselects it. -1 means no camp is selected.
 		if(backCampNumber != number)
 		{
 			Debug.Log("SELECT");
-			can2.SetActive(true);
+			selectedCampImage.SetActive(true);
 			backCampNumber = number;
 		}
 		else
 		{
-			if(can2.activeSelf)
+			if(selectedCampImage.activeSelf)
 			{
-				can2.SetActive(false);
+				selectedCampImage.SetActive(false);
 			}
 			backCampNumber = -1;
 		}
@@ -1995,7 +1995,7 @@ mainCamera.SetActive(true);
 
         // Stats scale linearly with level. For example, with m_levelMax 11, level 3 gives t = 2/10
         // = 0.2, one fifth of the way from the From values to the To values.
-        float t = (float)(m_level - 1) / (float)(m_levelMax - 1);
+        float t = (float)(m_level - 1) / (m_levelMax - 1);
         attackPoint = Mathf.Lerp(attackFrom, attackTo, t);
         defensePoint = Mathf.Lerp(defenseFrom, defenseTo, t);
 
@@ -2039,7 +2039,7 @@ mainCamera.SetActive(true);
 
         m_expE = 0;
 
-        float t = (float)(m_levelE - 1) / (float)(m_levelMaxE - 1);
+        float t = (float)(m_levelE - 1) / (m_levelMaxE - 1);
         enemyAttackPoint = Mathf.Lerp(enemyAttackFrom, enemyAttackTo, t);
         enemyDefensePoint = Mathf.Lerp(enemyDefenseFrom, enemyDefenseTo, t);
         // Enemy max HP is rounded to a whole number.

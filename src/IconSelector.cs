@@ -267,7 +267,7 @@ public class IconSelector : MonoBehaviour
                     break;
                 case EffectType.Stun:
                     hasStun = true;
-                    stunDuration = (float)effect.value;
+                    stunDuration = effect.value;
                     stunEffectText.text = $"Stun {stunDuration:0.0}s";
                     stunEffectText.gameObject.SetActive(true);
                     audioSouce.PlayOneShot(stunSound);
