@@ -621,13 +621,13 @@ if(Input.GetKeyDown (KeyCode.Joystick1Button3) && buttonOnce == false)
 		GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
         if (playerObject != null)
         {				
-            PlayerAction healthScript = playerObject.GetComponent<PlayerAction>();
+            PlayerAction playerAction = playerObject.GetComponent<PlayerAction>();
             // Stamina is read only while PlayerAction is enabled, so it keeps its last value while
             // input is locked.
-            if (healthScript.enabled) 
+            if (playerAction.enabled) 
             {
 
-				stamina = healthScript.StaminaPass();
+				stamina = playerAction.StaminaPass();
             }
         }
 if(!statusOn)
@@ -1323,8 +1323,7 @@ if (Input.anyKeyDown && endingOK2 == true)
 			// to the position saved in StartDelay.
 			if(backCampNumber != -1)
 			{
-				Vector3 dddPos = newCamp[backCampNumber].transform.position;
-				player.transform.position = dddPos;
+				player.transform.position = newCamp[backCampNumber].transform.position;
 			}
 			else
 			{

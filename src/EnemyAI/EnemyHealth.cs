@@ -429,15 +429,15 @@ namespace EnemyAI
                             this.gameObject.name == "EnemyWarriorAC(Clone)" ||
                             this.gameObject.tag == "Friend")
                         {
-                            int eskm = Random.Range(0, deathSound.Length);
-                            audioSource.PlayOneShot(deathSound[eskm]);
+                            int soundIndex = Random.Range(0, deathSound.Length);
+                            audioSource.PlayOneShot(deathSound[soundIndex]);
                             GameObject temp = Instantiate(deathEffect, transform.position, transform.rotation);
                             Destroy(temp, 0.6f);
                         }
                         else
                         {
-                            int eskm = Random.Range(0, deathSound.Length);
-                            audioSource.PlayOneShot(deathSound[eskm]);
+                            int soundIndex = Random.Range(0, deathSound.Length);
+                            audioSource.PlayOneShot(deathSound[soundIndex]);
                             GameObject temp = Instantiate(deathEffect, transform.position, transform.rotation);
                             Destroy(temp, 0.6f);
                         }
@@ -445,8 +445,8 @@ namespace EnemyAI
                     // 通常
                     else
                     {
-                        int eskm = Random.Range(0, deathSound.Length);
-                        audioSource.PlayOneShot(deathSound[eskm]);
+                        int soundIndex = Random.Range(0, deathSound.Length);
+                        audioSource.PlayOneShot(deathSound[soundIndex]);
                         GameObject temp = Instantiate(deathEffect, transform.position, transform.rotation);
                         Destroy(temp, 0.6f);
                     }
