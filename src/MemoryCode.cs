@@ -62,8 +62,8 @@ public class MemoryCode : MonoBehaviour
         }
         audioSource.PlayOneShot(codeSound);
 
-        displayText.GetComponent<TextMeshProUGUI>().text = GetCodeAsString(memoryCode);
-        feedbackText.GetComponent<TextMeshProUGUI>().text = "";
+        displayText.text = GetCodeAsString(memoryCode);
+        feedbackText.text = "";
 
         if (gameObject.activeSelf)
             StartCoroutine(ShowCodeBriefly());
@@ -175,8 +175,7 @@ public class MemoryCode : MonoBehaviour
     void MoveSelection(int delta)
     {
         // Clamping stops the selection at either end rather than wrapping around.
-        int newIndex = Mathf.Clamp(selectedIndex + delta, 0, buttons.Length - 1);
-        selectedIndex = newIndex;
+        selectedIndex = Mathf.Clamp(selectedIndex + delta, 0, buttons.Length - 1);
         UpdateButtonHighlight();
 
     }

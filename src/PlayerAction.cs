@@ -1741,9 +1741,7 @@ public class PlayerAction : MonoBehaviour
 
             SphereCollider col = other.gameObject.GetComponent<SphereCollider>();
 
-            var namae = other.gameObject;
-
-            manager.ConsoleOn(col, namae);
+            manager.ConsoleOn(col, other.gameObject);
 
             
 
