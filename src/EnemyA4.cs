@@ -575,10 +575,9 @@ public class EnemyA4 : MonoBehaviour
 
         /// <summary>
         /// Runs for the object's lifetime at a random 2-3 s interval, acting only while the enemy
-        /// lives and the game is on. Outside combat range it
-        /// sidesteps dodgeDistance to the current side of the player; the side is rerolled after
-        /// every wait. The Slerp inside turns only a small amount per tick because the coroutine
-        /// runs rarely.
+        /// lives and the game is on. Outside combat range it sidesteps dodgeDistance to the current
+        /// side of the player; the side is rerolled after every wait. The Slerp inside turns only a
+        /// small amount per tick because the coroutine runs rarely.
         /// </summary>
         IEnumerator DodgeRoutine()
     {

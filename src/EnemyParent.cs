@@ -51,8 +51,8 @@ public class EnemyParent : MonoBehaviour
             enemyDistance = Vector3.Distance(playerPos, enemyPosition);
 
         }
-        // If no Player is found this frame, enemyDistance keeps its last value, so the enemy stays in
-        // whichever state it was in.
+        // If no Player is found this frame, enemyDistance keeps its last value, so the enemy stays
+        // in whichever state it was in.
         if (enemyDistance > 20)
         {
             // enemyOnce makes the far branch run once per trip out of range, so Delay is scheduled
